@@ -1,0 +1,34 @@
+using DralaNor.Classes.Enums;
+using DralaNor.Classes.ViewModels;
+using XCalendar.Core.Models;
+using XCalendar.Maui.Views;
+using XCalendar.Core.Enums;
+
+namespace DralaNor.Classes.UI.Calendar
+{
+    public partial class CustomCalendar : CalendarView
+    {
+        #region constructor
+        public CustomCalendar()
+        {
+            // Loads the XAML, which binds this view's context to calendarVM; the arrows, day
+            // styles and selection command all read from it.
+            InitializeComponent();
+        }
+        #endregion
+
+        #region methods
+
+        protected override void OnBindingContextChanged()
+        {
+            base.OnBindingContextChanged();
+        }
+
+        #endregion methods
+
+
+
+
+    }
+
+}

@@ -1,0 +1,86 @@
+using System;
+using Microsoft.Maui.Controls;
+using DralaNor;
+using DralaNor.Classes;
+
+namespace DralaNor.Classes.UI
+{
+    public class SatisfactionLevelButtonEventArgs : EventArgs
+    {
+        public SatisfactionLevel buttonIndex { get; set; }
+    }
+
+    public class SatisfactionLevelButtonComponent : ContentView
+    {
+        #region atributs
+
+        /// <summary>
+        /// Both handlers are private and nothing shown assigns them, so a click only reports when
+        /// both have been set elsewhere in the class.
+        /// </summary>
+        private event EventHandler onTabSelected;
+        private event EventHandler onHighlightTab;
+
+        ImageButton imageButton;
+
+        string imageNameSelected;
+        string imageNameUnselected;
+
+        int buttonWidth;
+
+        public SatisfactionLevel satisfactionLevelIndex;
+
+        #endregion
+
+        #region metodes
+
+        /// <summary>
+        /// Determina si l'element està seleccionat.
+        /// </summary>
+        public void Highlight(bool value)
+        {
+            // True shows the selected image and false the unselected one; no other state is kept.
+            if (value == true)
+            {
+                imageButton.Source = imageNameSelected;
+            }
+            else
+            {
+                imageButton.Source = imageNameUnselected;
+            }
+        }
+
+        #endregion
+
+        #region accions
+
+        /// <summary>
+        /// Al pulsar el botó de pestanya.
+        /// </summary>
+        private void OnClicked()
+        {
+            // If either handler is missing, the click is dropped entirely; neither one fires on
+            // its own.
+            if (onTabSelected != null && onHighlightTab != null)
+            {
+                SatisfactionLevelButtonEventArgs args = new SatisfactionLevelButtonEventArgs();
+                args.buttonIndex = satisfactionLevelIndex;
+
+                // Selection is reported before highlighting, both with the same level in the
+                // arguments.
+                onTabSelected(this, args);
+                onHighlightTab(this, args);
+            }
+        }
+
+        /// <summary>
+        /// Al fer click sobre el component.
+        /// </summary>
+        private void tapGestureRecognizer_Tapped(object sender, EventArgs e)
+        {
+            OnClicked();
+        }
+
+        #endregion
+    }
+}
