@@ -3,7 +3,9 @@ using Plugin.Firebase.CloudMessaging.EventArgs;
 namespace DralaNor
 {
     using Acr.UserDialogs;
+#if ANDROID
     using Android.Content.Res;
+#endif
     using System;
     using System.Globalization;
     using System.Threading.Tasks;
@@ -17,10 +19,14 @@ namespace DralaNor
     using DralaNor.Views;
     using DralaNor.Views.Shared;
     using DralaNor.Classes.UI;
+#if ANDROID
     using Microsoft.Maui.Controls.Compatibility.Platform.Android;
+#endif
     using Microsoft.Maui.Devices;
     using Microsoft.Maui.ApplicationModel;
+#if ANDROID
     using Android.Views;
+#endif
     using Microsoft.Maui.Handlers;
     using Plugin.Firebase.CloudMessaging;
     using Microsoft.Maui.Graphics;
@@ -237,6 +243,7 @@ namespace DralaNor
 
             checkIfUserIsLogged();
 
+#if ANDROID
             // The mapping runs for every Entry, but only BorderlessEntry gets the transparent
             // tint, which hides the Android underline.
             EntryHandler.Mapper.AppendToMapping("BorderlessEntry", (handler, view) =>
@@ -262,6 +269,7 @@ namespace DralaNor
                     handler.PlatformView.BackgroundTintList = ColorStateList.ValueOf(Colors.Transparent.ToAndroid());
                 }
             });
+#endif
         }
 
         private async void checkIfUserIsLogged()

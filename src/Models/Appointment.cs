@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DralaNor.Components;
 using Microsoft.Maui.Graphics;
 
 namespace DralaNor.Models

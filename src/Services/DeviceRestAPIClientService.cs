@@ -30,7 +30,7 @@ namespace DralaNor.Services
             return response.Valid;
         }
 
-        public async Task<DefaultResponse> SendDeviceInformation(DeviceInfo deviceInfo)
+        public async Task<DefaultResponse> SendDeviceInformation(Models.DeviceInfo deviceInfo)
         {
             var bodyString = JsonConvert.SerializeObject(deviceInfo);
             var jsonString = await PostContentToURL("/device/saveInformation", bodyString);

@@ -1,5 +1,4 @@
 using DralaNor.Models;
-using Plugin.Firebase.Auth;
 using Plugin.Firebase.CloudMessaging;
 using Plugin.Firebase.CloudMessaging.EventArgs;
 using System;

@@ -9,7 +9,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.Text.Json;
 using System.Threading.Tasks;
 using System.Web;
-using DralaNor.HttpHandlers;
 using DralaNor.Models;
 using DralaNor.Utils;
 using IdentityModel.Client;

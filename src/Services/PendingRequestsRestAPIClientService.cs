@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using System.Web;
-using DralaNor.HttpHandlers;
 using DralaNor.Models;
 using DralaNor.Utils;
 using Newtonsoft.Json;

@@ -1,4 +1,3 @@
-using DralaNor.HttpHandlers;
 using DralaNor.Models;
 using DralaNor.Services;
 using Newtonsoft.Json;

@@ -2,7 +2,6 @@ using System;
 using System.Net.Http;
 using System.Threading.Tasks;
 using System.Web;
-using DralaNor.HttpHandlers;
 using DralaNor.Models;
 using Newtonsoft.Json;
 

@@ -1,6 +1,5 @@
 using System.Net.Http;
 using System.Web;
-using DralaNor.HttpHandlers;
 using DralaNor.Models;
 using Newtonsoft.Json;
 

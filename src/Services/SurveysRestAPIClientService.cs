@@ -1,4 +1,3 @@
-using DralaNor.HttpHandlers;
 using DralaNor.Models;
 using Newtonsoft.Json;
 using System;

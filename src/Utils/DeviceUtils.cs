@@ -4,7 +4,6 @@ using System.Security.Cryptography;
 
 using Android.App;
 using Android.Content;
-using Android.Net;
 using Android.Provider;
 
 using Microsoft.Maui.Controls;

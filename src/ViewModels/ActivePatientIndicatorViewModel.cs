@@ -108,7 +108,7 @@ public class ActivePatientIndicatorViewModel : BaseViewModel
 		LoadActivePatient();
 		HasMultiplePatients = false;
 		Patients = new ObservableCollection<Patient>();
-		LoadPatientsCommand = new Command(async delegate
+		LoadPatientsCommand = new Command(async delegate ()
 		{
 			await ExecuteLoadPatientsCommand();
 		});

@@ -77,7 +77,7 @@ public class ArchivedAppointmentsViewModel : BaseViewModel
 		ViewDelegate = viewDelegate;
 		PatientId = patientId;
 		AppointmentsObs = new ObservableCollection<Appointment>();
-		LoadAppointmentsCommand = new Command(async delegate
+		LoadAppointmentsCommand = new Command(async delegate ()
 		{
 			await ExecuteLoadAppointmentsCommand();
 		});

@@ -97,11 +97,11 @@ public class SignUpViewModel : BaseViewModel, IAlertByVM, IConfirmByVM
 	public SignUpViewModel()
 	{
 		emptyFieldsDetected = false;
-		SignUpCommand = new Command(delegate
+		SignUpCommand = new Command(delegate ()
 		{
 			ExecuteSignUpCommand();
 		});
-		ClosePopUpCommand = new Command(delegate
+		ClosePopUpCommand = new Command(delegate ()
 		{
 			emptyFieldsDetected = false;
 			OnPropertyChanged("emptyFieldsDetected");

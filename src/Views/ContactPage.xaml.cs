@@ -1,4 +1,3 @@
-using DralaNor.Classes.Helpers;
 using DralaNor.Models;
 using DralaNor.Translations;
 using DralaNor.ViewModels;

@@ -3,14 +3,12 @@ using DralaNor.Classes;
 using DralaNor.Classes.UI;
 using DralaNor.Models;
 using DralaNor.Services;
-using DralaNor.Tools.Enums;
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.Threading.Tasks;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
 using static System.Collections.Specialized.BitVector32;
-using DralaNor.Tools;
 using DralaNor.ViewModels;
 
 namespace DralaNor.Views

@@ -1,4 +1,3 @@
-using DralaNor.Helpers;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Shapes;
 using System;

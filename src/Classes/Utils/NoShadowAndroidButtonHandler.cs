@@ -1,3 +1,4 @@
+#if ANDROID
 using Android.Animation;
 using Android.Views;
 using Microsoft.Maui.Controls.Handlers.Compatibility;
@@ -19,3 +20,4 @@ public class NoShadowAndroidButtonHandler : ButtonHandler
 		);
 	}
 }
+#endif

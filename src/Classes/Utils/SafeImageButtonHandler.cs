@@ -1,3 +1,4 @@
+#if ANDROID
 using Google.Android.Material.ImageView;
 using Microsoft.Maui.Handlers;
 
@@ -17,3 +18,4 @@ public class SafeImageButtonHandler : ImageButtonHandler
 		catch (ObjectDisposedException) { }
 	}
 }
+#endif

@@ -9,7 +9,6 @@ using Microsoft.Maui.Controls;
 using Newtonsoft.Json;
 using Acr.UserDialogs;
 using DralaNor.Translations;
-using DralaNor.Styles;
 
 namespace DralaNor.ViewModels.MySpace
 {

@@ -10,7 +10,6 @@ using System.Linq;
 using DralaNor.Utils;
 using DralaNor.Translations;
 using System.Windows.Input;
-using DralaNor.Styles;
 
 namespace DralaNor.ViewModels.MySpace
 {

@@ -2,7 +2,6 @@ using DralaNor.ViewModels.LegalNotice;
 using Microsoft.Maui.Controls.Xaml;
 using DralaNor.Models;
 using DralaNor.Translations;
-using DralaNor.Resources.Styles;
 using DralaNor.Views.Shared;
 using DralaNor.Classes.UI;
 using Markdig;

@@ -9,6 +9,7 @@ using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Graphics.Text;
 using Plugin.Maui.CalendarStore;
 using DralaNor.Models;
+using DeviceInfo = Microsoft.Maui.Devices.DeviceInfo;
 
 namespace DralaNor.Views.MySpace
 {

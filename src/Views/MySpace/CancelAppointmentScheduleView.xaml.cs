@@ -1,6 +1,4 @@
-using DralaNor.Helpers;
 using DralaNor.Models;
-using DralaNor.Resources.Styles;
 using DralaNor.Services;
 using DralaNor.Translations;
 using Microsoft.Maui.Controls;

@@ -1,8 +1,5 @@
-using DralaNor.Classes.Enums;
-using DralaNor.Classes.ViewModels;
 using XCalendar.Core.Models;
 using XCalendar.Maui.Views;
-using XCalendar.Core.Enums;
 
 namespace DralaNor.Classes.UI.Calendar
 {

@@ -1,23 +1,12 @@
 using DralaNor.Classes.UI;
 using DralaNor.Models;
-using DralaNor.Models.Authentication;
-using DralaNor.Models.Center.Patient;
-using DralaNor.Models.MySpace.PatientManagment;
-using DralaNor.Resources.Styles;
 using DralaNor.Services;
 using DralaNor.Translations;
 using DralaNor.Views.Shared;
-using DralaNor.Views.StatusBars;
-using CommunityToolkit.Maui.Markup;
 using Microsoft.Maui.Layouts;
 using DralaNor.ViewModels;
-using DralaNor.Models.MySpace;
-using static CommunityToolkit.Maui.Markup.GridRowsColumns;
-using DralaNor.Classes.Extensions;
-using CommunityToolkit.Maui.Extensions;
 using System;
 using Microsoft.Maui.Controls;
-using DralaNor.Views.MySpace.UploadAttachment;
 namespace DralaNor.Views.MySpace.Patients;
 
 [XamlCompilation(XamlCompilationOptions.Compile)]

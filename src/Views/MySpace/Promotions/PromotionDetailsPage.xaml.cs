@@ -2,6 +2,7 @@ using System;
 using System.Timers;
 using DralaNor.Classes.UI;
 using DralaNor.Models;
+using DeviceInfo = Microsoft.Maui.Devices.DeviceInfo;
 using DralaNor.Utils;
 using DralaNor.Views.MySpace;
 using DralaNor.Views.Shared;
