@@ -82,7 +82,7 @@ namespace XCalendar.Core.Models
             long ticks = NavigatedDate.Ticks, max = DateTime.MaxValue.Ticks;
             NavigatedDate = new DateTime(timeSpan.Ticks > 0
                 ? (ticks > max - timeSpan.Ticks ? max : ticks + timeSpan.Ticks)
-                : (ticks < -timeSpan.Ticks ? 0 : ticks + timeSpan.Ticks));
+                : Math.Max(ticks + timeSpan.Ticks, 0));
         }
 
         private void UpdateDays()
