@@ -1411,9 +1411,8 @@ public class ScheduleAppointmentViewModel : BaseViewModel, IAlertByVM, IConfirmB
         var proParam = (professional != null && professional.Code != null) ? professional.Code : "null";
         var insParam = (insurance != null && insurance.Code != null) ? insurance.Code : "null";
 
-        // ORDEN CORRECTO: (type, insurance, specialty, professional)
         var response = await DependencyService.Get<CatalogRestAPIClientService>()
-            .GetTeams(appointmentType.Type, insParam, specParam, proParam);
+            .GetTeams(appointmentType.Type, specParam, proParam, insParam);
 
         return response;
     }

@@ -255,9 +255,9 @@ public partial class SideMenu : ContentView
                 // Check if the LockScreenPage is already visible
                 if (secureStorageService.HasKey("locked"))
                 {
-                    // Only the exact stored string "true" sets the flag. A missing key or any
-                    // other value leaves it false.
-                    isUnlocked = secureStorageService.GetValue("locked") == "true";
+                    // Only the exact stored string "false" (set after an unlock) sets the flag. A
+                    // missing key or any other value leaves it false.
+                    isUnlocked = secureStorageService.GetValue("locked") == "false";
                 }
 
                 // Only the key's presence counts as having a PIN. The stored value is not checked
