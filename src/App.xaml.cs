@@ -599,6 +599,7 @@ namespace DralaNor
             DependencyService.Register<CatalogRestAPIClientService>();
             DependencyService.Register<UserRestAPIClientService>();
             DependencyService.Register<BiometricAuthenticationService>();
+            DependencyService.Register<IToolbarItemBadgeService, ToolbarItemBadgeService>();
         }
 
         private async void SendDeviceInformation()

@@ -417,4 +417,39 @@ namespace DralaNor.Models
                 return !String.IsNullOrEmpty(Message);
             } }
     }
+
+    public class GapFormattedMW
+    {
+        public string GapUUID { get; set; }
+        public string HospitalUUID { get; set; }
+        public string Hospital { get; set; }
+        public string DoctorCode { get; set; }
+        public string Doctor { get; set; }
+        public DateTime Date { get; set; }
+        public string SpecialtyCode { get; set; }
+        public string Specialty { get; set; }
+        public string ServiceCode { get; set; }
+        public string Service { get; set; }
+        public string TeamCode { get; set; }
+        public string Team { get; set; }
+        public string Situation { get; set; }
+        public string Storm { get; set; }
+    }
+
+    public class AppointmentFormattedMW
+    {
+        public string UUID { get; set; }
+        public string HisId { get; set; }
+        public string AppointmentType { get; set; }
+        public string Type { get; set; }
+        public GapFormattedMW Gap { get; set; }
+        public Insured Insured { get; set; }
+    }
+
+    public class ConfirmAppointmentData
+    {
+        public string HisId { get; set; }
+        public string UUID { get; set; }
+        public string GapUUID { get; set; }
+    }
 }

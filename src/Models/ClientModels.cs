@@ -461,7 +461,7 @@ namespace DralaNor.Models
         public string email { get; set; }
     }
 
-    public class UnsubscribeUserResponse : IReturnVoid
+    public class DefaultResponse : IReturnVoid
     {
         public bool Valid { get; set; }
         public string Message { get; set; }
@@ -680,5 +680,366 @@ namespace DralaNor.Models
     {
         public bool Valid { get; set; }
         public Dictionary<string, List<WaitingTime>> Hospitals { get; set; }
+    }
+
+    public class Patient
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public string FullName { get; set; }
+        public bool IsSelected { get; set; }
+        public bool IsReadonly { get; set; }
+        public bool IsHolded { get; set; }
+        public bool IsNotReadonly { get { return !IsReadonly; } }
+        public bool IsNotSelected { get { return !IsSelected; } }
+    }
+
+    public class PatientResponse : IReturnVoid
+    {
+        public bool Valid { get; set; }
+        public Patient Patient { get; set; }
+    }
+
+    public class PatientsResponse : IReturnVoid
+    {
+        public bool Valid { get; set; }
+        public List<Patient> Patients { get; set; }
+    }
+
+    public class SelectPatientRequest : IReturnVoid
+    {
+        public string Id { get; set; }
+    }
+
+    public class PatientUnsubscribeRequest : IReturnVoid
+    {
+    }
+
+    public class AssistenceStatusResponse : IReturnVoid
+    {
+        public bool Valid { get; set; }
+        public int options { get; set; }
+    }
+
+    public class AssistanceStatus
+    {
+        // options counts the patient's appointments waiting to be confirmed today.
+        public bool teCitesPerConfirmar { get; set; }
+
+        public AssistanceStatus(int options)
+        {
+            teCitesPerConfirmar = options > 0;
+        }
+    }
+
+    public class ClinicalReport
+    {
+        public string UUID { get; set; }
+        public string Type { get; set; }
+        public string HospitalName { get; set; }
+        public string DateString { get; set; }
+        public string DoctorName { get; set; }
+        public string RelatedImageURL { get; set; }
+    }
+
+    public class DiagnosticTest
+    {
+        public string UUID { get; set; }
+        public string Type { get; set; }
+        public string HospitalName { get; set; }
+        public string DateString { get; set; }
+        public string DoctorName { get; set; }
+        public string RelatedImageURL { get; set; }
+    }
+
+    public class ClinicalReportsResponse : IReturnVoid
+    {
+        public bool Valid { get; set; }
+        public List<ClinicalReport> Reports { get; set; }
+    }
+
+    public class DiagnosticTestsResponse : IReturnVoid
+    {
+        public bool Valid { get; set; }
+        public List<DiagnosticTest> DiagnosisTests { get; set; }
+    }
+
+    public class AppointmentType
+    {
+        public string Type { get; set; }
+        public string Name { get; set; }
+    }
+
+    public class AppointmentTypesResponse : IReturnVoid
+    {
+        public bool Valid { get; set; }
+        public IEnumerable<AppointmentType> AppointmentTypes { get; set; }
+    }
+
+    public class Insurance
+    {
+        public string Code { get; set; }
+        public string Name { get; set; }
+    }
+
+    public class InsurancesResponse : IReturnVoid
+    {
+        public bool Valid { get; set; }
+        public List<Insurance> Insurances { get; set; }
+    }
+
+    public class Insured
+    {
+        public Insurance Insurance { get; set; }
+        public string Policy { get; set; }
+    }
+
+    public class Hospital
+    {
+        public string UUID { get; set; }
+        public string Name { get; set; }
+        public Address Address { get; set; }
+    }
+
+    public class HospitalsResponse : IReturnVoid
+    {
+        public bool Valid { get; set; }
+        public List<Hospital> Hospitals { get; set; }
+    }
+
+    public class AvailableAppointmentDaysResponse : IReturnVoid
+    {
+        public bool Valid { get; set; }
+        public IEnumerable<DateTime> Days { get; set; }
+    }
+
+    public class AvailableGapsInDayResponse : IReturnVoid
+    {
+        public bool Valid { get; set; }
+        public IEnumerable<Gap> Gaps { get; set; }
+        public string Storm { get; set; }
+    }
+
+    public class AppointmentsResponse : IReturnVoid
+    {
+        public bool Valid { get; set; }
+        public List<Appointment> Appointments { get; set; }
+    }
+
+    public class AppointmentResponse : IReturnVoid
+    {
+        public bool Valid { get; set; }
+        public string Message { get; set; }
+        public Appointment Appointment { get; set; }
+    }
+
+    public class City
+    {
+        public string Province { get; set; }
+        public string CityName { get; set; }
+    }
+
+    public class CitiesResponse : IReturnVoid
+    {
+        public bool Valid { get; set; }
+        public List<City> Cities { get; set; }
+    }
+
+    public class Address
+    {
+        public string StreetType { get; set; }
+        public string Street { get; set; }
+        public string Number { get; set; }
+        public string Floor { get; set; }
+        public string Letter { get; set; }
+        public string PostalCode { get; set; }
+        public Location Location { get; set; }
+        public Position Position { get; set; }
+    }
+
+    public class Location
+    {
+        public string CountryCode { get; set; }
+        public string CountryName { get; set; }
+        public string State { get; set; }
+        public string Town { get; set; }
+    }
+
+    public class Position
+    {
+        public double Lat { get; set; }
+        public double Lon { get; set; }
+    }
+
+    public class Phone
+    {
+        public string Type { get; set; }
+        public string Number { get; set; }
+    }
+
+    public class MarkNotificationAsReadRequest : IReturnVoid
+    {
+        public string Id { get; set; }
+        public string UserId { get; set; }
+    }
+
+    public class IsSubscribedToTopicRequest : IReturnVoid
+    {
+        public string Topic { get; set; }
+    }
+
+    public class IsSubscribedToTopicResponse : IReturnVoid
+    {
+        public bool Valid { get; set; }
+        public bool IsSubscribed { get; set; }
+    }
+
+    public class SubscribeToTopicRequest : IReturnVoid
+    {
+        public string Topic { get; set; }
+    }
+
+    public class UnsubscribeFromTopicRequest : IReturnVoid
+    {
+        public string Topic { get; set; }
+    }
+
+    public class RestoreSubscriptionsRequest : IReturnVoid
+    {
+        public List<string> Topics { get; set; }
+    }
+
+    public class UpdateNotificationsTokenRequest : IReturnVoid
+    {
+        public string Token { get; set; }
+    }
+
+    public class GetSubscribedTopicsResponse : IReturnVoid
+    {
+        public bool Valid { get; set; }
+        public List<string> Topics { get; set; }
+    }
+
+    public class GetPatientNotificationsRequest : IReturnVoid
+    {
+        public string UserId { get; set; }
+    }
+
+    public class GetPatientNotificationsResponse : IReturnVoid
+    {
+        public bool Valid { get; set; }
+        public List<Notification> Notifications { get; set; }
+        public int UnreadNotifications { get; set; }
+    }
+
+    public class AuthRequest : IReturnVoid
+    {
+        public string Username { get; set; }
+        public string Password { get; set; }
+        public string UUID { get; set; }
+    }
+
+    public class AuthResponse : IReturnVoid
+    {
+        public bool Valid { get; set; }
+        public string Message { get; set; }
+        public string Token { get; set; }
+        public string Uid { get; set; }
+        public string HisId { get; set; }
+        public string AccessLevel { get; set; }
+        public bool MustChangePassword { get; set; }
+        public Patient MainPatient { get; set; }
+        public Patient ActivePatient { get; set; }
+    }
+
+    public class DeviceInfo
+    {
+        public string Id { get; set; }
+        public string Model { get; set; }
+        public string Manufacturer { get; set; }
+        public string Name { get; set; }
+        public string Version { get; set; }
+        public string VersionNumber { get; set; }
+        public string AppVersion { get; set; }
+        public string AppBuild { get; set; }
+        public string Platform { get; set; }
+        public string Idiom { get; set; }
+        public string IsDevice { get; set; }
+        public string NotificationToken { get; set; }
+    }
+
+    public class UsernameDeviceBindingRequest : IReturnVoid
+    {
+    }
+
+    public class UsernameDeviceBindingResponse : IReturnVoid
+    {
+    }
+
+    public class UserMessageRequest : IReturnVoid
+    {
+        public string Message { get; set; }
+    }
+
+    public class AnonymousMessageRequest : IReturnVoid
+    {
+        public string Name { get; set; }
+        public string Email { get; set; }
+        public string Message { get; set; }
+    }
+
+    public class ComplaintRequest : IReturnVoid
+    {
+    }
+
+    public class OpinionRequest : IReturnVoid
+    {
+    }
+
+    public class LegalNotice
+    {
+        public string Description { get; set; }
+        [JsonIgnore]
+        public HtmlWebViewSource DescriptionHTML { get; set; }
+    }
+
+    public class ELNELOR_Hospital
+    {
+        public string Title { get; set; }
+        public string Description { get; set; }
+        public string Sidebar { get; set; }
+        [JsonIgnore]
+        public HtmlWebViewSource DescriptionHTML { get; set; }
+        public string Latitude { get; set; }
+        public string Longitude { get; set; }
+        public string Image { get; set; }
+        [JsonIgnore]
+        public ImageSource ImageView { get; set; }
+    }
+
+    public class LanguageConfig
+    {
+        public string language { get; set; }
+        public string keyLang { get; set; }
+        public bool selected { get; set; }
+    }
+
+    public class FaqItem : INotifyPropertyChanged
+    {
+        private bool _isExpanded;
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public string Question { get; set; }
+        public string Answer { get; set; }
+        public bool IsExpanded
+        {
+            get => _isExpanded;
+            set
+            {
+                _isExpanded = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsExpanded)));
+            }
+        }
     }
 }

@@ -113,7 +113,7 @@ namespace DralaNor.ViewModels
             // and the navigation below go ahead without waiting for it to finish or fail.
             DependencyService.Get<PatientsRestAPIClientService>(DependencyFetchTarget.GlobalInstance).SelectActivePatient(new SelectPatientRequest { Id = patient.Id }).GetAwaiter();
             // The stored active patient is the JSON of the whole selected Patient object.
-            DependencyService.Get<SecureStorageService>().SetValue("active_patient", JsonConvert.SerializeObject(patient), forceSave: false);
+            DependencyService.Get<SecureStorageService>().SetValue("active_patient", JsonConvert.SerializeObject(patient), isFile: false);
 
             // Avisar a MainPage que s'ha tornat a seleccionar pacient.
             MessagingCenter.Instance.Send<PatientsManagmentViewModel>(this, "ActivePatientHasChanged");

@@ -39,12 +39,12 @@ namespace DralaNor.Views
 
             switch (notification.Type)
             {
-                // The four EVENT types all open the same appointment flow; other types fall
+                // The four APPOINTMENT types all open the same appointment flow; other types fall
                 // through to marking as read.
-                case NotificationType.EVENT_1:
-                case NotificationType.EVENT_2:
-                case NotificationType.EVENT_3:
-                case NotificationType.EVENT_4:
+                case NotificationType.APPOINTMENT:
+                case NotificationType.APPOINTMENT_NEW:
+                case NotificationType.APPOINTMENT_CANCEL:
+                case NotificationType.APPOINTMENT_UPDATE:
                     {
                         if (!isSessionActive)
                         {

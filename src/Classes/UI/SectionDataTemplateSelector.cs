@@ -38,7 +38,7 @@ namespace DralaNor.Classes.UI;
                     var IsSelected = ((Section)item).IsSelected;
                     var IsRoot = ((Section)item).IsRoot;
                     var IsRestricted = ((Section)item).IsRestricted;
-                    string BadgeValue = ((Section)item).BadgeValue;
+                    string BadgeValue = ((Section)item).BadgeValue.ToString();
                     var SectionId = ((Section)item).Id;
 
                     Color backgroundColor = IsSelected ? Colors.LightGray : Colors.White;

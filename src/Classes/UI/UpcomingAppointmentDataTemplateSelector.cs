@@ -20,11 +20,11 @@ public class UpcomingAppointmentDataTemplateSelector : DataTemplateSelector
 		}
 		else
 		{
-			// Only NOT_CONFIRMABLE appointments without a ticket use the upcoming layout; all
+			// Only not confirmable (NO) appointments without a ticket use the upcoming layout; all
 			// others use the immediate one.
 			switch (((Appointment)item).ConfirmationState)
 			{
-				case Appointment.AppointmentConfirmation.NOT_CONFIRMABLE:
+				case StatusConfirmAppointment.NO:
 					return UpcomingAppointmentDataTemplate;
 			}
 

@@ -11,7 +11,7 @@ namespace DralaNor.ViewModels.MySpace
 {
     public class ChangePasswordViewModel : BaseViewModel
     {
-        const string SymmetricKeyCrypto = "REPLACE_WITH_KEY";
+        internal const string SymmetricKeyCrypto = "REPLACE_WITH_KEY";
 
         public bool FromSignUp { get; set; }
         public bool NotFromSignUp { get { return !FromSignUp; } }
@@ -79,7 +79,7 @@ namespace DralaNor.ViewModels.MySpace
             } else {
                 UserDialogs.Instance.ShowLoading(Translations.Translations.ChangingPassword);
                 ChangePasswordRequest request = new ChangePasswordRequest { New = this.newPassword1, Old = this.currentPassword };
-                ChangePasswordResponse response = await restAPIClient.ChangePassword(request);
+                DefaultResponse response = await restAPIClient.ChangePassword(request);
                 // Local storage is updated only when the server accepts the change. The success
                 // page is pushed either way.
                 if (response.Valid) {
