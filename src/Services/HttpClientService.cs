@@ -5,7 +5,6 @@ using System.Text;
 using System.Threading.Tasks;
 using DralaNor.Classes.Utils;
 using DralaNor.Models;
-using DralaNor.ViewModels.MySpace;
 using IdentityModel.Client;
 using Microsoft.Maui.Controls;
 using Newtonsoft.Json;
@@ -21,6 +20,11 @@ namespace DralaNor.Services
         /// <summary>
         /// Keys of the stored session, removed when the session closes.
         /// </summary>
+        /// <summary>
+        /// Key of the stored password's encryption (sign-in and password change).
+        /// </summary>
+        internal const string SymmetricKeyCrypto = "REPLACE_WITH_KEY";
+
         private static readonly string[] SessionKeys = { "pin", "jwt", "main_patient", "active_patient", "active_patient_can_choose_menu", "active_patient_can_enter_waiting_room", "active_patient_can_confirm_appointments", "locked", "uid", "HisId", "MustChangePassword", "AccessLevel" };
 
         /// <summary>
@@ -141,7 +145,7 @@ namespace DralaNor.Services
                 secureStorage.SetValue("HisId", authResponse.HisId);
                 secureStorage.SetValue("AccessLevel", authResponse.AccessLevel);
                 secureStorage.SetValue("MustChangePassword", authResponse.MustChangePassword.ToString());
-                secureStorage.SetValue("password", ELNELORCrypto.Encrypt(authRequest.Password, ChangePasswordViewModel.SymmetricKeyCrypto));
+                secureStorage.SetValue("password", ELNELORCrypto.Encrypt(authRequest.Password, SymmetricKeyCrypto));
             }
             return authResponse;
         }

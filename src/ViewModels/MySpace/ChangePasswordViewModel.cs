@@ -11,7 +11,7 @@ namespace DralaNor.ViewModels.MySpace
 {
     public class ChangePasswordViewModel : BaseViewModel
     {
-        internal const string SymmetricKeyCrypto = "REPLACE_WITH_KEY";
+        const string SymmetricKeyCrypto = HTTPClientService.SymmetricKeyCrypto;
 
         public bool FromSignUp { get; set; }
         public bool NotFromSignUp { get { return !FromSignUp; } }
