@@ -126,7 +126,8 @@ namespace DralaNor.Services
 
         /// <summary>
         /// Sign in. A valid answer stores the session: token, user, patients, access level and the
-        /// password, encrypted with the key the password change uses.
+        /// password, encrypted with the key the password change uses; "ActivePatientHasChanged"
+        /// tells the pages.
         /// </summary>
         public async Task<AuthResponse> AthenticateWithCredentialsToURL(string url, AuthRequest authRequest)
         {
@@ -146,6 +147,7 @@ namespace DralaNor.Services
                 secureStorage.SetValue("AccessLevel", authResponse.AccessLevel);
                 secureStorage.SetValue("MustChangePassword", authResponse.MustChangePassword.ToString());
                 secureStorage.SetValue("password", ELNELORCrypto.Encrypt(authRequest.Password, SymmetricKeyCrypto));
+                MessagingCenter.Send<HTTPClientService>(this, "ActivePatientHasChanged");
             }
             return authResponse;
         }
