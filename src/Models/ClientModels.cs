@@ -690,7 +690,9 @@ namespace DralaNor.Models
         public bool IsSelected { get; set; }
         public bool IsReadonly { get; set; }
         public bool IsHolded { get; set; }
+        [JsonIgnore]
         public bool IsNotReadonly { get { return !IsReadonly; } }
+        [JsonIgnore]
         public bool IsNotSelected { get { return !IsSelected; } }
     }
 
