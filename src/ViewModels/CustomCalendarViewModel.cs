@@ -39,6 +39,41 @@ namespace DralaNor.ViewModels
         public System.Windows.Input.ICommand ChangeDateSelectionCommand { get; set; }
 
         /// <summary>
+        /// The calendar opens on the current month; the arrows move one month back or forward and a
+        /// tapped day goes through ChangeDateSelection.
+        /// </summary>
+        public CustomCalendarViewModel(ScheduleAppointmentViewModel parentVM)
+        {
+            this.parentVM = parentVM;
+            Calendar = new XCalendar.Core.Models.Calendar<XCalendar.Core.Models.CalendarDay>();
+            ForwardsNavigationAmount = 1;
+            BackwardsNavigationAmount = -1;
+            DayAutoSetStyleBasedOnDayState = true;
+            DayNamesHeightRequest = 25;
+            DaysViewHeightRequest = 270;
+            NavigationHeightRequest = 45;
+            DayHeightRequest = 45;
+            DayWidthRequest = 45;
+
+            CalendarBackgroundColor = Colors.White;
+            NavigationBackgroundColor = (Color)Application.Current.Resources["PrimaryColor"];
+            NavigationTextColor = Colors.White;
+            NavigationArrowColor = Colors.White;
+            NavigationArrowBackgroundColor = Colors.Transparent;
+            DayCurrentMonthBackgroundColor = (Color)Application.Current.Resources["PrimaryBgColor"];
+            DayCurrentMonthTextColor = Colors.Black;
+            DayTodayBackgroundColor = Colors.White;
+            DayTodayTextColor = (Color)Application.Current.Resources["PrimaryColor"];
+            DaySelectedBackgroundColor = (Color)Application.Current.Resources["PrimaryColor"];
+            DaySelectedTextColor = Colors.White;
+            DayInvalidBackgroundColor = Colors.White;
+            DayInvalidTextColor = Colors.LightGray;
+
+            NavigateCalendarCommand = new Command<int>(NavigateCalendar);
+            ChangeDateSelectionCommand = new Command<DateTime>(ChangeDateSelection);
+        }
+
+        /// <summary>
         /// Moves by whole calendar months, measured from the current navigated date, then reloads
         /// that month's days from the parent view model. Example: from 31 January, +1 gives 28 or
         /// 29 February as the target date.
