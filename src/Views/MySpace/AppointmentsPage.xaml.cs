@@ -320,7 +320,7 @@ namespace DralaNor.Views.MySpace
 
         async void ShowNotifications(System.Object sender, System.EventArgs e)
         {
-            await Navigation.PushAsync(new DralaNor.Views.MySpace.NotificationsPage());
+            await Navigation.PushAsync(new DralaNor.Views.NotificationsPage());
         }
 
 		public void closePopUpView()

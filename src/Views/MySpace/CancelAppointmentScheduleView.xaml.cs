@@ -1,6 +1,4 @@
-using DralaNor.Helpers;
 using DralaNor.Models;
-using DralaNor.Resources.Styles;
 using DralaNor.Services;
 using DralaNor.Translations;
 using Microsoft.Maui.Controls;
@@ -13,7 +11,6 @@ using Acr.UserDialogs;
 namespace DralaNor.Views.MySpace;
 
 [XamlCompilation(XamlCompilationOptions.Compile)]
-[XamlFilePath("Views\\MySpace\\Appointments\\CancelAppointmentScheduleView.xaml")]
 
 public partial class CancelAppointmentScheduleView : ContentView
 {

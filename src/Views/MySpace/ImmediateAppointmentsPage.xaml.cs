@@ -1,10 +1,11 @@
 using Acr.UserDialogs;
 using DralaNor.ViewModels.MySpace;
 using DralaNor.Views.MySpace;
+using DralaNor.Views.Shared;
 
 namespace DralaNor.Views.MySpace;
 
-public partial class ImmediateAppointmentsPage : ContentPage
+public partial class ImmediateAppointmentsPage : ELNELORContentPage
 {
 	ImmediateAppointmentsViewModel vm { get; set; }
 

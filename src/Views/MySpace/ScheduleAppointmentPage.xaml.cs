@@ -2,7 +2,6 @@ using DralaNor.Classes.UI;
 using DralaNor.Services;
 using DralaNor.Utils;
 using DralaNor.ViewModels;
-using DralaNor.ViewModels.Shared;
 using DralaNor.Views.Shared;
 using XCalendar.Maui.Views;
 
