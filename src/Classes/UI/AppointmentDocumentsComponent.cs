@@ -1,4 +1,3 @@
-using DralaNor.ViewModels.AppointmentViewModels;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Devices;
 

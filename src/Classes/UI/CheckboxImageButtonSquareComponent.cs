@@ -10,6 +10,20 @@ namespace DralaNor.Classes.UI
 
         event EventHandler onCheckboxChanged;
 
+        /// <summary>
+        /// A tile with a subscription icon showing isChecked; tapping the icon asks
+        /// onCheckboxChanged to confirm the change.
+        /// </summary>
+        public CheckboxImageButtonSquareComponent(int _order, String _title, Image _bgImage, Color _bgColor, Color _textColor, string index, EventHandler onSelectEventHandler, bool isChecked, EventHandler onCheckboxChangedEventHandler) : base(_order, _title, _bgImage, _bgColor, _textColor, index, onSelectEventHandler)
+        {
+            IsChecked = isChecked;
+            onCheckboxChanged = onCheckboxChangedEventHandler;
+            SubscriptionButton = new ImageButton { BackgroundColor = Colors.Transparent, HeightRequest = 30, WidthRequest = 30 };
+            SubscriptionButton.Clicked += onCheckboxChecked;
+            ReloadSubscriptionButtonImage();
+            Content = SubscriptionButton;
+        }
+
         void ReloadSubscriptionButtonImage()
         {
             SubscriptionButton.Source = IsChecked ? "icona_notificacio_activa_positiu" : "icona_notificacio_positiu";

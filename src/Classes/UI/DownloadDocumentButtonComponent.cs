@@ -255,6 +255,43 @@ namespace DralaNor.Classes.UI
             }
         }
 
+        /// <summary>
+        /// Rebuilds the visuals from the current values: inside an area AreaWidth wide, a rounded,
+        /// bordered box ButtonWidth wide holding the image (only when ImageName is set) beside the
+        /// text; a tap on the box raises OnButtonClicked.
+        /// </summary>
+        private void RenderButton()
+        {
+            ButtonImage = new Image { Source = _imageName, IsVisible = !string.IsNullOrEmpty(_imageName), HeightRequest = _buttonHeight / 2, VerticalOptions = LayoutOptions.Center };
+            ContentGrid = new Grid { ColumnSpacing = 10, Padding = new Thickness(10, 0) };
+            ContentGrid.ColumnDefinitions.Add(new ColumnDefinition(GridLength.Auto));
+            ContentGrid.ColumnDefinitions.Add(new ColumnDefinition(GridLength.Star));
+            ContentGrid.Add(ButtonImage, 0);
+            ContentGrid.Add(new Label { Text = _buttonText, TextColor = _textColor, FontSize = _buttonFontSize, FontAttributes = _fontAttributes, LineBreakMode = LineBreakMode.WordWrap, VerticalTextAlignment = TextAlignment.Center }, 1);
+            ContentContainer = new ContentView { Content = ContentGrid };
+
+            var frame = new Border
+            {
+                Content = ContentContainer,
+                BackgroundColor = _backgroundColor,
+                Stroke = _buttonBorderColor,
+                StrokeThickness = _buttonBorderWidth,
+                StrokeShape = new Microsoft.Maui.Controls.Shapes.RoundRectangle { CornerRadius = _cornerRadius },
+                HeightRequest = _buttonHeight,
+                WidthRequest = _buttonWidth,
+                HorizontalOptions = LayoutOptions.Center
+            };
+            var tap = new TapGestureRecognizer();
+            tap.Tapped += MainButtonTapped;
+            frame.GestureRecognizers.Add(tap);
+
+            MainContainer = new AbsoluteLayout { HeightRequest = _buttonHeight, WidthRequest = _areaWidth };
+            AbsoluteLayout.SetLayoutFlags(frame, Microsoft.Maui.Layouts.AbsoluteLayoutFlags.PositionProportional);
+            AbsoluteLayout.SetLayoutBounds(frame, new Rect(0.5, 0, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
+            MainContainer.Children.Add(frame);
+            Content = MainContainer;
+        }
+
         void MainButtonTapped(object sender, EventArgs e)
         {
             OnClicked();

@@ -350,6 +350,43 @@ public partial class LargeMultiLineButtonComponent : ContentView
         }
     }
 
+    /// <summary>
+    /// Rebuilds the visuals from the current values: a rounded, bordered box holding the image
+    /// (only when ImageName is set) beside the multi-line text; a tap anywhere raises
+    /// OnButtonClicked.
+    /// </summary>
+    private void RenderButton()
+    {
+        ButtonImage = new Image { Source = _imageName, IsVisible = !string.IsNullOrEmpty(_imageName), HeightRequest = _buttonHeight / 2, VerticalOptions = LayoutOptions.Center };
+        TextContainer = new Label { Text = _buttonText, TextColor = _textColor, FontSize = _buttonFontSize, FontAttributes = _fontAttributes, LineBreakMode = LineBreakMode.WordWrap, VerticalTextAlignment = TextAlignment.Center };
+        ContentGrid = new Grid { ColumnSpacing = 10, Padding = new Thickness(10, 0) };
+        ContentGrid.ColumnDefinitions.Add(new ColumnDefinition(GridLength.Auto));
+        ContentGrid.ColumnDefinitions.Add(new ColumnDefinition(GridLength.Star));
+        ContentGrid.Add(ButtonImage, 0);
+        ContentGrid.Add(TextContainer, 1);
+        ContentContainer = new ContentView { Content = ContentGrid };
+
+        var frame = new Border
+        {
+            Content = ContentContainer,
+            BackgroundColor = _backgroundColor,
+            Stroke = _buttonBorderColor,
+            StrokeThickness = _buttonBorderWidth,
+            StrokeShape = new Microsoft.Maui.Controls.Shapes.RoundRectangle { CornerRadius = _cornerRadius }
+        };
+        MainContainer = new AbsoluteLayout { HeightRequest = _buttonHeight };
+        if (_buttonWidth > 0)
+            MainContainer.WidthRequest = _buttonWidth;
+        AbsoluteLayout.SetLayoutFlags(frame, Microsoft.Maui.Layouts.AbsoluteLayoutFlags.All);
+        AbsoluteLayout.SetLayoutBounds(frame, new Rect(0, 0, 1, 1));
+        MainContainer.Children.Add(frame);
+
+        var tap = new TapGestureRecognizer();
+        tap.Tapped += cka;
+        MainContainer.GestureRecognizers.Add(tap);
+        Content = MainContainer;
+    }
+
     // Event handler that forwards to OnClicked.
     private void cka(object sender, EventArgs e)
     {

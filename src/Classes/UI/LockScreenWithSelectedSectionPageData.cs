@@ -1,5 +1,4 @@
 using System;
-using DralaNor.Helpers;
 using DralaNor.Models;
 using DralaNor.Views;
 using Microsoft.Maui.Controls;

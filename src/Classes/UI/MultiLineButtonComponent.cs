@@ -233,6 +233,46 @@ public partial class MultiLineButtonComponent : ContentView
     }
 
     /// <summary>
+    /// Rebuilds the visuals from the current values: inside an area AreaWidth wide, a rounded,
+    /// bordered box ButtonWidth wide holding the image (only when ImageName is set) beside the
+    /// multi-line text; a tap on the box raises OnButtonClicked.
+    /// </summary>
+    private void RenderButton()
+    {
+        ButtonImage = new Image { Source = _imageName, IsVisible = !string.IsNullOrEmpty(_imageName), HeightRequest = _buttonHeight / 2, VerticalOptions = LayoutOptions.Center };
+        var text = new Label { Text = _buttonText, TextColor = _textColor, FontSize = _buttonFontSize, FontAttributes = _fontAttributes, LineBreakMode = LineBreakMode.WordWrap, VerticalTextAlignment = TextAlignment.Center };
+        var grid = new Grid { ColumnSpacing = 10, Padding = new Thickness(10, 0) };
+        grid.ColumnDefinitions.Add(new ColumnDefinition(GridLength.Auto));
+        grid.ColumnDefinitions.Add(new ColumnDefinition(GridLength.Star));
+        grid.Add(ButtonImage, 0);
+        grid.Add(text, 1);
+
+        var frame = new Border
+        {
+            Content = grid,
+            BackgroundColor = _backgroundColor,
+            Stroke = _buttonBorderColor,
+            StrokeThickness = _buttonBorderWidth,
+            StrokeShape = new Microsoft.Maui.Controls.Shapes.RoundRectangle { CornerRadius = _cornerRadius },
+            HeightRequest = _buttonHeight,
+            HorizontalOptions = LayoutOptions.Center
+        };
+        if (_buttonWidth > 0)
+            frame.WidthRequest = _buttonWidth;
+        var tap = new TapGestureRecognizer();
+        tap.Tapped += ckb;
+        frame.GestureRecognizers.Add(tap);
+
+        MainContainer = new AbsoluteLayout { HeightRequest = _buttonHeight };
+        if (_areaWidth > 0)
+            MainContainer.WidthRequest = _areaWidth;
+        AbsoluteLayout.SetLayoutFlags(frame, Microsoft.Maui.Layouts.AbsoluteLayoutFlags.PositionProportional);
+        AbsoluteLayout.SetLayoutBounds(frame, new Rect(0.5, 0, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
+        MainContainer.Children.Add(frame);
+        Content = MainContainer;
+    }
+
+    /// <summary>
     /// This forwards a tap to OnClicked, which means only OnClicked decides whether the event is
     /// raised. The sender and event args are not used.
     /// </summary>

@@ -32,6 +32,24 @@ namespace DralaNor.Classes.UI
 
         #endregion
 
+        /// <summary>
+        /// Builds the smiley as an image button showing the unselected image until highlighted.
+        /// </summary>
+        public SatisfactionLevelButtonComponent(string imageNameSelected, string imageNameUnselected, int buttonWidth, SatisfactionLevel index, EventHandler onHighlightTab, EventHandler onTabSelected)
+        {
+            this.imageNameSelected = imageNameSelected;
+            this.imageNameUnselected = imageNameUnselected;
+            this.buttonWidth = buttonWidth;
+            satisfactionLevelIndex = index;
+            this.onHighlightTab = onHighlightTab;
+            this.onTabSelected = onTabSelected;
+
+            imageButton = new ImageButton { WidthRequest = buttonWidth, HeightRequest = buttonWidth, BackgroundColor = Colors.Transparent };
+            imageButton.Clicked += tapGestureRecognizer_Tapped;
+            Content = imageButton;
+            Highlight(false);
+        }
+
         #region metodes
 
         /// <summary>

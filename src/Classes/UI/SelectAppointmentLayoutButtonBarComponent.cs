@@ -24,6 +24,19 @@ namespace DralaNor.Classes.UI
         private event EventHandler? onButtonSelected;
 
         /// <summary>
+        /// Shows the image as a borderless button that reports its index when tapped.
+        /// </summary>
+        public SelectAppointmentLayoutButtonComponent(Image image, int index, EventHandler onSelect)
+        {
+            currentImage = image;
+            this.index = index;
+            onButtonSelected = onSelect;
+            tabButton = new Button { ImageSource = image.Source, BackgroundColor = Colors.Transparent, Padding = new Thickness(0) };
+            tabButton.Clicked += OnTabButtonClicked;
+            Content = tabButton;
+        }
+
+        /// <summary>
         /// Highlighting hides the button: the selected option disappears, leaving only the other
         /// option to tap.
         /// </summary>

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
-using DralaNor.Exceptions.ApiClientExceptions;
 using DralaNor.Models;
 using DralaNor.Services;
 using DralaNor.Translations;

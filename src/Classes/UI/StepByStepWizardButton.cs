@@ -1,4 +1,3 @@
-using DralaNor.Helpers;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Shapes;
 using System;
@@ -25,6 +24,24 @@ namespace DralaNor.Classes.UI;
 		int buttonWidth;
 		event EventHandler onTabSelected;
 		event EventHandler onHighlightTab;
+
+		/// <summary>
+		/// Shows the step as a round button of the given width, in the unselected colour.
+		/// </summary>
+		public StepByStepWizardButton(StepByStepWizardComponent stepByStepWizardComponent, Color colorSelected, Color colorUnselected, int buttonWidth, StepNumber step, EventHandler onHighlightTab, EventHandler onTabSelected)
+		{
+			this.stepByStepWizardComponent = stepByStepWizardComponent;
+			selectedColor = colorSelected;
+			unselectedColor = colorUnselected;
+			this.buttonWidth = buttonWidth;
+			this.step = step;
+			this.onHighlightTab = onHighlightTab;
+			this.onTabSelected = onTabSelected;
+			button = new Button { Text = ((int)step).ToString(), WidthRequest = buttonWidth, HeightRequest = buttonWidth, CornerRadius = buttonWidth / 2, Padding = new Thickness(0) };
+			button.Clicked += OnButtonClicked;
+			Content = button;
+			Highlight(false);
+		}
 		
 		public void Highlight(bool value)
 		{

@@ -1,4 +1,3 @@
-using DralaNor.Helpers;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using System;
@@ -23,6 +22,21 @@ namespace DralaNor.Classes.UI
 
         event EventHandler onTabSelected;
         event EventHandler onHighlightTab;
+
+        /// <summary>
+        /// Shows the title with a transparent button over it that reports the tab's index.
+        /// </summary>
+        public TabButtonComponent(string title, int tabIndex, EventHandler onHighlightTab, EventHandler onTabSelected)
+        {
+            this.tabIndex = tabIndex;
+            this.onHighlightTab = onHighlightTab;
+            this.onTabSelected = onTabSelected;
+            titleLabel = new Label { Text = title, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
+            tabButton = new Button { BackgroundColor = Colors.Transparent };
+            tabButton.Clicked += OnTabButtonClicked;
+            Content = new Grid { Children = { titleLabel, tabButton } };
+            Highlight(false);
+        }
 
         /// <summary>
         /// Highlight the tab button.

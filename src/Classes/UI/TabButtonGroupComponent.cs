@@ -1,4 +1,3 @@
-using DralaNor.Helpers;
 using Microsoft.Maui.Controls;
 using System;
 using System.Collections.Generic;

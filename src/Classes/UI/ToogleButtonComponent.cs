@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using DralaNor.Helpers;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using System;

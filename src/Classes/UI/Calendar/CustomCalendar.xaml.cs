@@ -1,5 +1,3 @@
-using DralaNor.Classes.Enums;
-using DralaNor.Classes.ViewModels;
 using XCalendar.Core.Models;
 using XCalendar.Maui.Views;
 using XCalendar.Core.Enums;
