@@ -1,4 +1,3 @@
-using DralaNor.Views.Appointments.ScheduleAppointmentFormPage;
 using Microsoft.Maui.Graphics;
 using System;
 using System.Linq;

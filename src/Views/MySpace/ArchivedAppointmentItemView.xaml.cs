@@ -1,9 +1,6 @@
 using DralaNor.Models;
 using DralaNor.Services;
-using DralaNor.Services.Dialogs;
 using DralaNor.ViewModels;
-using DralaNor.ViewModels.AdvanceTokens;
-using DralaNor.Views.Gaps;
 
 namespace DralaNor.Views.MySpace;
 

@@ -8,7 +8,6 @@ using DralaNor.Translations;
 
 namespace DralaNor.Views.MySpace;
 
-[XamlFilePath("Views\\MySpace\\Appointments\\ArchivedAppointmentsView.xaml")]
 public partial class ArchivedAppointmentsView : ContentView
 {
 	private string _patientId;

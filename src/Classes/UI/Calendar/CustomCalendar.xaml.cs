@@ -1,6 +1,5 @@
 using XCalendar.Core.Models;
 using XCalendar.Maui.Views;
-using XCalendar.Core.Enums;
 
 namespace DralaNor.Classes.UI.Calendar
 {

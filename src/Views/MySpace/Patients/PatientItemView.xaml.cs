@@ -1,5 +1,4 @@
 using DralaNor.ViewModels.MySpace;
-using DralaNor.ViewModels.MySpace.Patients;
 
 namespace DralaNor.Views.MySpace.Patients;
 
