@@ -39,6 +39,44 @@ namespace DralaNor.ViewModels
         public System.Windows.Input.ICommand ChangeDateSelectionCommand { get; set; }
 
         /// <summary>
+        /// The booking form's month calendar: the arrows move one month, only the parent's
+        /// bookable days are enabled (formatCalendar), and a tapped day goes back to the parent.
+        /// Colours follow the app's palette (App.xaml).
+        /// </summary>
+        public CustomCalendarViewModel(ScheduleAppointmentViewModel parent)
+        {
+            parentVM = parent;
+            Calendar = new XCalendar.Core.Models.Calendar<XCalendar.Core.Models.CalendarDay>();
+            NavigationTimeUnit = "Month";
+            CalendarIsVisible = true;
+            ForwardsNavigationAmount = 1;
+            BackwardsNavigationAmount = -1;
+            DayAutoSetStyleBasedOnDayState = true;
+            NavigationHeightRequest = 50;
+            DayNamesHeightRequest = 25;
+            DaysViewHeightRequest = 270;
+            DayHeightRequest = 40;
+            DayWidthRequest = 40;
+
+            CalendarBackgroundColor = Colors.White;
+            NavigationBackgroundColor = Color.FromArgb("#63B2E5");
+            NavigationTextColor = Colors.White;
+            NavigationArrowColor = Colors.White;
+            NavigationArrowBackgroundColor = Colors.Transparent;
+            DayCurrentMonthBackgroundColor = Color.FromArgb("#E5F7FC");
+            DayCurrentMonthTextColor = Color.FromArgb("#009AE2");
+            DayTodayBackgroundColor = Colors.Transparent;
+            DayTodayTextColor = Color.FromArgb("#87868A");
+            DaySelectedBackgroundColor = Color.FromArgb("#63B2E5");
+            DaySelectedTextColor = Colors.White;
+            DayInvalidBackgroundColor = Colors.Transparent;
+            DayInvalidTextColor = Colors.LightGray;
+
+            NavigateCalendarCommand = new Command<int>(NavigateCalendar);
+            ChangeDateSelectionCommand = new Command<DateTime>(ChangeDateSelection);
+        }
+
+        /// <summary>
         /// Moves by whole calendar months, measured from the current navigated date, then reloads
         /// that month's days from the parent view model. Example: from 31 January, +1 gives 28 or
         /// 29 February as the target date.
