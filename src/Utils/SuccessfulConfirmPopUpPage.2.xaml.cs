@@ -5,7 +5,7 @@ using System;
 namespace DralaNor.Utils;
 
 [XamlCompilation(XamlCompilationOptions.Compile)]
-public partial class SuccessfulConfirmPopUpPage : ELNELORContentPage
+public partial class SuccessfulConfirmPopUpPage
 {
     public string TitleText { get; set; }
     public string Description { get; set; }
@@ -18,27 +18,6 @@ public partial class SuccessfulConfirmPopUpPage : ELNELORContentPage
     /// Set by the first tap on either button and never reset, so at most one action ever runs.
     /// </summary>
     private bool clicked { get; set; }
-    public SuccessfulConfirmPopUpPage(string _title, string _description, string _acceptText, string _cancelText, bool isWarning, Action _acceptAction, Action _cancelAction)
-    {
-        this.TitleText = _title;
-        this.Description = _description;
-        this.AcceptText = _acceptText;
-        this.CancelText = _cancelText;
-        this.AcceptAction = _acceptAction;
-        this.CancelAction = _cancelAction;
-
-        // The context is set before InitializeComponent so that the XAML bindings pick up the
-        // texts.
-        BindingContext = this;
-
-        InitializeComponent();
-
-        // img exists only after InitializeComponent, so the icon is chosen here.
-        if (isWarning)
-            img.Source = ImageSource.FromFile("error_alert");
-        else img.Source = ImageSource.FromFile("check_ok");
-    }
-
     private void acceptAction(object sender, EventArgs e)
     {
         if (clicked) return;

@@ -33,6 +33,7 @@ public partial class LockScreenPage : ELNELORContentPage
         
         NavigationPage.SetHasNavigationBar(this, false);
         IsCancelable = _isCancelable;
+        DismissButton.IsVisible = IsCancelable;
         OnDismissPageFunction = _onDismissPageFunction; 
         lockScreenViewModel = new LockScreenViewModel(_forgotPinCallback);
         BindingContext = lockScreenViewModel;

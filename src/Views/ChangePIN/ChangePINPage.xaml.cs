@@ -12,7 +12,6 @@ using System.Threading.Tasks;
 
 namespace DralaNor.Views.ChangePIN
 {
-	[XamlFilePath("Views\\ChangePIN\\ChangePINPage.xaml")]
 	public partial class ChangePINPage: Shared.ELNELORContentPage
 	{
 		private ChangePINViewModel ChangePINViewModel { get; set; }

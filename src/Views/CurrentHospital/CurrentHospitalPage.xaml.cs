@@ -12,7 +12,6 @@ namespace DralaNor.Views.CurrentHospital
     using System.Linq;
 
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views\\CurrentHospital\\CurrentHospitalPage.xaml")]
     public partial class CurrentHospitalPage : Shared.ELNELORContentPage
     {
         private CurrentHospitalViewModel vm;

@@ -1,6 +1,5 @@
 using Acr.UserDialogs;
 using DralaNor.ViewModels;
-using DralaNor.Views.General;
 using DralaNor.Views.Shared;
 
 namespace DralaNor.Views.MySpace;

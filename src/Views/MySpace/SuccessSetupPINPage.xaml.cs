@@ -1,8 +1,6 @@
 using CommunityToolkit.Maui.Alerts;
 using DralaNor.ViewModels;
-using DralaNor.Views.General;
 using DralaNor.Views.Shared;
-using DralaNor.Views.SignIn;
 
 namespace DralaNor.Views.MySpace;
 

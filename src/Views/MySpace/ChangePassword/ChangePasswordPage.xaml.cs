@@ -1,11 +1,9 @@
 using DralaNor.ViewModels.MySpace;
 using DralaNor.Models;
 using DralaNor.Translations;
-using DralaNor.Resources.Styles;
 using DralaNor.Views.Shared;
 using DralaNor.Classes;
 using DralaNor.Classes.UI;
-using DralaNor.Views.StatusBars;
 
 namespace DralaNor.Views.MySpace.ChangePassword;
 
