@@ -1,6 +1,5 @@
 using DralaNor.Classes;
 using DralaNor.Classes.UI;
-using DralaNor.Messages;
 using DralaNor.Utils;
 using DralaNor.ViewModels.MySpace;
 using DralaNor.Views.Shared;
