@@ -115,6 +115,7 @@ namespace DralaNor.Views
 			if (secureStorageService.HasKey("active_patient"))
 			{
 				this.ActivePatient = JsonConvert.DeserializeObject<Patient>(secureStorageService.GetValue("active_patient"));
+				OnPropertyChanged("ActivePatient");
 			}
 
 			// Logged in needs both a PIN and a main patient; a PIN alone still counts as not
