@@ -161,8 +161,8 @@ namespace DralaNor.Host
                 typeof(DependencyService).GetField("s_initialized", Any).SetValue(null, false);
                 ResetMessagingCenter();
                 ClearEvents(CrossFirebaseCloudMessaging.Current);
-                UserDialogs.LoadingTitle = null;
-                Snackbar.Current = null;
+                typeof(UserDialogs).GetProperty(nameof(UserDialogs.LoadingTitle)).SetValue(null, null);
+                typeof(Snackbar).GetProperty(nameof(Snackbar.Current)).SetValue(null, null);
                 dialogs.Clear();
             });
             Launch();
@@ -170,9 +170,9 @@ namespace DralaNor.Host
 
         static void ResetMessagingCenter()
         {
-            var instance = typeof(MessagingCenter).GetProperty("Instance", Any);
-            foreach (var field in typeof(MessagingCenter).GetFields(Any).Where(f => !f.IsStatic && !f.IsInitOnly))
-                if (field.GetValue(instance.GetValue(null)) is System.Collections.IDictionary subscriptions)
+            var instance = MessagingCenter.Instance;
+            foreach (var field in instance.GetType().GetFields(Any).Where(f => !f.IsStatic))
+                if (field.GetValue(instance) is System.Collections.IDictionary subscriptions)
                     subscriptions.Clear();
         }
 

@@ -31,14 +31,21 @@ namespace DralaNor.Host
                 var page = CurrentPage(Window.Navigation.ModalStack.LastOrDefault() ?? Window.Page);
                 var stack = string.Join(" > ", Window.Page is NavigationPage nav ? nav.Navigation.NavigationStack.Select(p => p.GetType().Name) : new[] { Window.Page?.GetType().Name });
                 text.AppendLine($"=== {page?.GetType().Name} \"{page?.Title}\"{(Window.Navigation.ModalStack.Count > 0 ? " (modal)" : "")}   [{stack}]");
-                if (page == null)
-                    return;
                 foreach (var item in page.ToolbarItems)
                     Touchable(text, "", "toolbar " + Quote(item.Text), item);
                 if (NavigationPage.GetTitleView(page) is View titleView)
                     Walk(text, titleView, "", false);
                 Walk(text, page, "", false);
+                Notices(text);
             });
+            if (note != null)
+                text.AppendLine("! " + note);
+            return text.ToString();
+        }
+
+        // What shows over the page: dialogs, loading, snackbar; and what the phone reports aside.
+        void Notices(StringBuilder text)
+        {
             foreach (var dialog in dialogs.Take(1))
                 text.AppendLine(dialog switch
                 {
@@ -52,16 +59,13 @@ namespace DralaNor.Host
             if (UserDialogs.LoadingTitle != null)
                 text.AppendLine($"! loading {Quote(UserDialogs.LoadingTitle)}");
             if (Snackbar.Current is { } snackbar)
-                dispatcher.Invoke(() => Touchable(text, "", $"! snackbar {Quote(snackbar.Text)} action {Quote(snackbar.ActionButtonText)}", snackbar));
+                Touchable(text, "", $"! snackbar {Quote(snackbar.Text)} action {Quote(snackbar.ActionButtonText)}", snackbar);
             lock (Opened)
                 for (; openedShown < Opened.Count; openedShown++)
                     text.AppendLine("! opened " + Opened[openedShown]);
             while (dispatcher.Errors.TryDequeue(out var error))
                 text.AppendLine("! error " + error.GetBaseException().GetType().Name + ": " + error.GetBaseException().Message
                     + " " + error.GetBaseException().StackTrace?.Split('\n').FirstOrDefault(l => l.Contains(" DralaNor."))?.Trim());
-            if (note != null)
-                text.AppendLine("! " + note);
-            return text.ToString();
         }
 
         static Page CurrentPage(Page page) => page switch
