@@ -2,6 +2,7 @@
 // app dispatches to its main thread, every await continuation started there and every timer tick
 // runs on it, one at a time, as on the phone.
 using System.Collections.Concurrent;
+using System.Diagnostics;
 using Microsoft.Maui.Dispatching;
 
 namespace DralaNor.Host
@@ -10,7 +11,7 @@ namespace DralaNor.Host
     {
         readonly BlockingCollection<Action> queue = new();
         readonly Thread thread;
-        int pending, asyncOperations;
+        int pending, asyncOperations, requests;
 
         /// <summary>Errors the app left unhandled on its main thread (a crash on the phone).</summary>
         public ConcurrentQueue<Exception> Errors { get; } = new();
@@ -19,6 +20,25 @@ namespace DralaNor.Host
         {
             thread = new Thread(Loop) { IsBackground = true, Name = "main" };
             thread.Start();
+            // Requests the app has on the wire are work in progress too (HttpClient reports them).
+            DiagnosticListener.AllListeners.Subscribe(new Observer<DiagnosticListener>(listener =>
+            {
+                if (listener.Name == "HttpHandlerDiagnosticListener")
+                    listener.Subscribe(new Observer<KeyValuePair<string, object>>(e =>
+                    {
+                        if (e.Key == "System.Net.Http.HttpRequestOut.Start")
+                            Interlocked.Increment(ref requests);
+                        else if (e.Key == "System.Net.Http.HttpRequestOut.Stop")
+                            Interlocked.Decrement(ref requests);
+                    }));
+            }));
+        }
+
+        class Observer<T>(Action<T> next) : IObserver<T>
+        {
+            public void OnNext(T value) => next(value);
+            public void OnCompleted() { }
+            public void OnError(Exception error) { }
         }
 
         void Loop()
@@ -87,17 +107,17 @@ namespace DralaNor.Host
         }
 
         /// <summary>
-        /// Waits until the main thread has nothing queued and no async handler of the app is still
-        /// running (or only ones that wait for the user, when <paramref name="userWaited"/> says so).
+        /// Waits until the main thread has nothing queued, no request is on the wire and no async
+        /// handler of the app is still running (or only ones that wait for the user, when <paramref name="userWaited"/> says so).
         /// </summary>
         public void WaitIdle(Func<bool> userWaited, int maxMilliseconds = 15000)
         {
             var quiet = 0;
             var end = Environment.TickCount64 + maxMilliseconds;
-            while (quiet < 5 && Environment.TickCount64 < end)
+            while (quiet < 10 && Environment.TickCount64 < end)
             {
                 Thread.Sleep(10);
-                var idle = Volatile.Read(ref pending) == 0
+                var idle = Volatile.Read(ref pending) == 0 && Volatile.Read(ref requests) <= 0
                     && (Volatile.Read(ref asyncOperations) <= 0 || userWaited());
                 quiet = idle ? quiet + 1 : 0;
             }
