@@ -1,0 +1,45 @@
+using DralaNor.Host;
+using DralaNor.Server;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace DralaNor.Tests
+{
+    /// <summary>
+    /// One run of the app as a user has it: the server stand-in in-process on a free loopback port,
+    /// and the app started in the host stand-in on a fresh data folder.
+    /// </summary>
+    public sealed class AppSession : IDisposable
+    {
+        readonly WebApplication server;
+        readonly string dataDir = Path.Combine(Path.GetTempPath(), "dralanor-tests", Guid.NewGuid().ToString("N"));
+
+        public HospitalData Data { get; }
+        public AndroidHost Host { get; }
+        public string Screen => Host.Screen();
+
+        public AppSession()
+        {
+            server = ServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            server.StartAsync().GetAwaiter().GetResult();
+            Environment.SetEnvironmentVariable("DRALANOR_API_URL", server.Urls.First());
+            Data = server.Services.GetRequiredService<HospitalData>();
+            Host = AndroidHost.Start(dataDir);
+        }
+
+        /// <summary>Types the commands one after the other; returns the screen after the last.</summary>
+        public string Run(params string[] commands)
+        {
+            string screen = null;
+            foreach (var command in commands)
+                screen = Host.Run(command);
+            return screen;
+        }
+
+        public void Dispose()
+        {
+            server.StopAsync().GetAwaiter().GetResult();
+            try { Directory.Delete(dataDir, true); } catch (IOException) { }
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using DralaNor.Services;
+using Microsoft.Maui.Controls;
+
+namespace DralaNor.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void J1_FreshStartSavesTheDeviceSubscribesAndShowsTheLogInPage()
+        {
+            using var app = new AppSession();
+
+            Assert.Contains("=== LogInPage", app.Screen);
+            var device = Assert.Single(app.Data.Devices.Values);
+            Assert.Equal("Pixel 7", (string)device.Info["Model"]);
+            Assert.Contains("news", device.Topics);
+            Assert.Contains("events", device.Topics);
+            Assert.NotNull(DependencyService.Get<HospitalPersistentDataStore>().GetELNELOR_Hospital());
+        }
+    }
+}
