@@ -41,9 +41,13 @@ namespace DralaNor.Host
 
         AndroidHost(string dataDir) => this.dataDir = Directory.CreateDirectory(dataDir).FullName;
 
+        static AndroidHost last;
+
         public static AndroidHost Start(string dataDir)
         {
-            var host = new AndroidHost(dataDir);
+            // A new start in the same process (the tests) is a new process for the app.
+            last?.Shutdown();
+            var host = last = new AndroidHost(dataDir);
             host.Launch();
             return host;
         }
@@ -149,6 +153,12 @@ namespace DralaNor.Host
 
         void Restart()
         {
+            Shutdown();
+            Launch();
+        }
+
+        void Shutdown()
+        {
             dispatcher.Invoke(() =>
             {
                 ((IWindow)Window).Destroying();
@@ -165,7 +175,6 @@ namespace DralaNor.Host
                 typeof(Snackbar).GetProperty(nameof(Snackbar.Current)).SetValue(null, null);
                 dialogs.Clear();
             });
-            Launch();
         }
 
         static void ResetMessagingCenter()

@@ -25,6 +25,8 @@ namespace DralaNor.Tests
             Environment.SetEnvironmentVariable("DRALANOR_API_URL", server.Urls.First());
             Data = server.Services.GetRequiredService<HospitalData>();
             Host = AndroidHost.Start(dataDir);
+            // The user looks at the screen before the first command.
+            Host.Screen();
         }
 
         /// <summary>Types the commands one after the other; returns the screen after the last.</summary>
