@@ -24,6 +24,21 @@ namespace DralaNor.Classes.UI
         event EventHandler onHighlightTab;
 
         /// <summary>
+        /// Shows the title with a transparent button over it that reports the tab's index.
+        /// </summary>
+        public TabButtonComponent(string title, int tabIndex, EventHandler onHighlightTab, EventHandler onTabSelected)
+        {
+            this.tabIndex = tabIndex;
+            this.onHighlightTab = onHighlightTab;
+            this.onTabSelected = onTabSelected;
+            titleLabel = new Label { Text = title, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
+            tabButton = new Button { BackgroundColor = Colors.Transparent };
+            tabButton.Clicked += OnTabButtonClicked;
+            Content = new Grid { Children = { titleLabel, tabButton } };
+            Highlight(false);
+        }
+
+        /// <summary>
         /// Highlight the tab button.
         /// </summary>
         /// <param name="value">If set to <c>true</c> value.</param>
