@@ -22,8 +22,7 @@ namespace DralaNor.Tests
         public void J1_StoredSessionStartsOnThePinView()
         {
             using var app = new AppSession();
-            app.Run("tap Ja estic registrat", "type 3 anna.puig@example.com", "tap Continuar", "type 4 Anna-2026", "tap Entrar",
-                "type 1 1234", "type 2 1234", "tap Registrar", "tap 1");
+            app.SignIn();
 
             var screen = app.Run("restart");
 
