@@ -40,10 +40,7 @@ public partial class ContactPage : ELNELORContentPage
     private async void OnSendRequestSelected(object sender, EventArgs args)
     {   
        
-        // The page is popped only after the message send has finished, so closing happens after
-        // the view model has acted.
         await viewModel.SendContactMessage();
-        await App.Current.MainPage.Navigation.PopAsync();
     }
     private async void ShowNotifications(object sender, EventArgs e)
     {
