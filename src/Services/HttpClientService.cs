@@ -189,19 +189,9 @@ namespace DralaNor.Services
 
         /// <summary>
         /// Renew the token of the stored session (POST /auth/renew); nothing without a session. A
-        /// refused token closes the session. The server revokes the old token, so calls made while
-        /// a renewal runs (start and resume both ask) share it.
+        /// refused token closes the session.
         /// </summary>
-        public Task RenewToken()
-        {
-            if (renewing == null || renewing.IsCompleted)
-                renewing = Renew();
-            return renewing;
-        }
-
-        private static Task renewing;
-
-        private async Task Renew()
+        public async Task RenewToken()
         {
             SecureStorageService secureStorage = DependencyService.Get<SecureStorageService>();
             if (!secureStorage.HasKey("jwt"))
