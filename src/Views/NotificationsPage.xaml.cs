@@ -16,6 +16,16 @@ namespace DralaNor.Views
 	[XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NotificationsPage : Shared.ELNELORContentPage
     {
+        NotificationsViewModel viewModel;
+
+        public NotificationsPage()
+        {
+            InitializeComponent();
+            BindingContext = viewModel = new NotificationsViewModel(this);
+            NotificationsItemsList.ItemsSource = viewModel.Notifications;
+            viewModel.LoadNotificationsCommand.Execute(null);
+        }
+
         /// <summary>
         /// Runs on ListView ItemSelected. Choosing an appointment-type notification opens it only
         /// when a session exists; any other type is just marked as read.

@@ -57,8 +57,11 @@ public static class ServerApp
         app.MapPost("/logout", (HttpContext c) => Ok(d.Tokens.Remove((string)c.Items["token"])));
         app.MapPost("/auth/renew", (HttpContext c) =>
         {
-            d.Tokens.Remove((string)c.Items["token"], out var s);
-            return new { Valid = true, Token = d.NewToken(U(c), s.Device) };
+            // As with a real API, calls already on their way with the old token (the app renews
+            // at start and resume while it loads) still pass for a few seconds.
+            var old = (string)c.Items["token"];
+            Task.Delay(5000).ContinueWith(_ => { gate.Wait(); d.Tokens.Remove(old); gate.Release(); });
+            return new { Valid = true, Token = d.NewToken(U(c), d.Tokens[old].Device) };
         });
         app.MapPost("/recoverPassword/validate", (JsonObject r) =>
         {
