@@ -32,7 +32,7 @@ namespace DralaNor.Host
                 var stack = string.Join(" > ", Window.Page is NavigationPage nav ? nav.Navigation.NavigationStack.Select(p => p.GetType().Name) : new[] { Window.Page?.GetType().Name });
                 text.AppendLine($"=== {page?.GetType().Name} \"{page?.Title}\"{(Window.Navigation.ModalStack.Count > 0 ? " (modal)" : "")}   [{stack}]");
                 foreach (var item in page.ToolbarItems)
-                    Touchable(text, "", "toolbar " + Quote(item.Text), item);
+                    Touchable(text, "", "toolbar " + (item.Text is { Length: > 0 } ? Quote(item.Text) : "[" + ImageName(item.IconImageSource) + "]"), item);
                 if (NavigationPage.GetTitleView(page) is View titleView)
                     Walk(text, titleView, "", false);
                 Walk(text, page, "", false);
@@ -79,6 +79,8 @@ namespace DralaNor.Host
 
         void Touchable(StringBuilder text, string indent, string line, object target)
         {
+            if (target is VisualElement element && focusable.TryAdd(element, null))
+                element.FocusChangeRequested += (_, request) => Focus(element, request);
             touchable.Add((line, target));
             text.AppendLine($"{indent}[{touchable.Count}] {line}");
         }
@@ -194,6 +196,19 @@ namespace DralaNor.Host
             }
         }
 
+        // The platform grants the app's Focus() and Unfocus(); one element has the focus at a time.
+        readonly System.Runtime.CompilerServices.ConditionalWeakTable<VisualElement, object> focusable = new();
+        VisualElement focused;
+
+        void Focus(VisualElement element, VisualElement.FocusRequestArgs request)
+        {
+            if (request.Focus && focused != element && focused?.IsFocused == true)
+                ((IView)focused).IsFocused = false;
+            focused = request.Focus ? element : null;
+            ((IView)element).IsFocused = request.Focus;
+            request.Result = true;
+        }
+
         // A CollectionView item's view is made from its template once, as the platform would.
         readonly System.Runtime.CompilerServices.ConditionalWeakTable<object, View> itemViews = new();
 
@@ -217,16 +232,17 @@ namespace DralaNor.Host
 
         string Act(string verb, string which, string value)
         {
-            var index = int.TryParse(which, out var number) ? number - 1
-                : touchable.FindIndex(t => Regex.IsMatch(t.Text, "\"" + Regex.Escape(which + (verb == "tap" ? " " + value : "")).Trim() + "\"", RegexOptions.IgnoreCase));
+            // A number, or a text ("quoted" when it is a number too): the whole text first, then a part.
+            var key = verb == "tap" ? (which + " " + value).Trim() : which;
+            var index = int.TryParse(key, out var number) ? number - 1
+                : touchable.FindIndex(t => t.Text.Contains("\"" + key.Trim('"') + "\"", StringComparison.OrdinalIgnoreCase));
             if (index < 0)
-                index = touchable.FindIndex(t => t.Text.Contains((which + (verb == "tap" ? " " + value : "")).Trim(), StringComparison.OrdinalIgnoreCase));
+                index = touchable.FindIndex(t => t.Text.Contains(key.Trim('"'), StringComparison.OrdinalIgnoreCase));
             if (index < 0 || index >= touchable.Count)
                 return $"nothing to {verb} at {which}";
             var target = touchable[index].Target;
             if (target is VisualElement { IsEnabled: false })
                 return $"{touchable[index].Text}: disabled";
-            IView focusable = target as VisualElement;
             switch (verb, target)
             {
                 case ("tap", Snackbar snackbar):
@@ -259,24 +275,27 @@ namespace DralaNor.Host
                     foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>())
                         typeof(TapGestureRecognizer).GetMethod("SendTapped", Any).Invoke(tap, new object[] { view, null });
                     break;
+                case ("tap", InputView or Picker or DatePicker):
+                    ((VisualElement)target).Focus();
+                    break;
                 case ("type", InputView input):
-                    focusable.IsFocused = true;
+                    input.Focus();
                     input.Text = value;
-                    focusable.IsFocused = false;
+                    input.Unfocus();
                     break;
                 case ("pick", Picker picker):
                     var choice = picker.Items.IndexOf(picker.Items.FirstOrDefault(i => i.Equals(value, StringComparison.OrdinalIgnoreCase))
                         ?? picker.Items.FirstOrDefault(i => i.Contains(value, StringComparison.OrdinalIgnoreCase)));
                     if (choice < 0)
                         return $"no {Quote(value)} in {touchable[index].Text}";
-                    focusable.IsFocused = true;
+                    picker.Focus();
                     picker.SelectedIndex = choice;
-                    focusable.IsFocused = false;
+                    picker.Unfocus();
                     break;
                 case ("pick", DatePicker datePicker):
-                    focusable.IsFocused = true;
+                    datePicker.Focus();
                     datePicker.Date = DateTime.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
-                    focusable.IsFocused = false;
+                    datePicker.Unfocus();
                     break;
                 default:
                     return $"cannot {verb} {touchable[index].Text}";
