@@ -60,15 +60,19 @@ namespace DralaNor.Host
                 var context = new MauiContext(MauiApp.Services);
                 App = (Application)MauiApp.Services.GetRequiredService<IApplication>();
                 App.Handler = new HostHandler<IApplication>(context);
-                // A page the phone shows has a platform view: that is when it can show alerts.
-                App.PageAppearing += (_, page) => page.IsPlatformEnabled = true;
                 Window = (Window)((IApplication)App).CreateWindow(new ActivationState(context));
                 Window.Handler = new HostHandler<IWindow>(context);
                 var requests = (DialogRequests)DispatchProxy.Create(
                     typeof(Page).Assembly.GetType("Microsoft.Maui.Controls.Platform.IAlertManagerSubscription"), typeof(DialogRequests));
                 requests.Dialogs = dialogs;
                 var alertManager = typeof(Window).GetProperty("AlertManager", Any).GetValue(Window);
-                alertManager.GetType().GetField("_subscription", Any).SetValue(alertManager, requests);
+                // A page the phone shows has a platform view: then it can show alerts, and the
+                // window's alert manager (unsubscribed at each page change) subscribes again.
+                App.PageAppearing += (_, page) =>
+                {
+                    page.IsPlatformEnabled = true;
+                    alertManager.GetType().GetField("_subscription", Any).SetValue(alertManager, requests);
+                };
 
                 IWindow window = Window;
                 window.Created();

@@ -27,15 +27,7 @@ namespace DralaNor.Host
             var text = new StringBuilder();
             dispatcher.Invoke(() =>
             {
-                touchable.Clear();
-                var page = CurrentPage(Window.Navigation.ModalStack.LastOrDefault() ?? Window.Page);
-                var stack = string.Join(" > ", Window.Page is NavigationPage nav ? nav.Navigation.NavigationStack.Select(p => p.GetType().Name) : new[] { Window.Page?.GetType().Name });
-                text.AppendLine($"=== {page?.GetType().Name} \"{page?.Title}\"{(Window.Navigation.ModalStack.Count > 0 ? " (modal)" : "")}   [{stack}]");
-                foreach (var item in page.ToolbarItems)
-                    Touchable(text, "", "toolbar " + (item.Text is { Length: > 0 } ? Quote(item.Text) : "[" + ImageName(item.IconImageSource) + "]"), item);
-                if (NavigationPage.GetTitleView(page) is View titleView)
-                    Walk(text, titleView, "", false);
-                Walk(text, page, "", false);
+                PageText(text);
                 Notices(text);
             });
             if (note != null)
@@ -43,9 +35,18 @@ namespace DralaNor.Host
             return text.ToString();
         }
 
-        // What shows over the page: dialogs, loading, snackbar; and what the phone reports aside.
-        void Notices(StringBuilder text)
+        // The page on top and what shows over it, each thing that can be touched numbered.
+        void PageText(StringBuilder text)
         {
+            touchable.Clear();
+            var page = CurrentPage(Window.Navigation.ModalStack.LastOrDefault() ?? Window.Page);
+            var stack = string.Join(" > ", Window.Page is NavigationPage nav ? nav.Navigation.NavigationStack.Select(p => p.GetType().Name) : new[] { Window.Page?.GetType().Name });
+            text.AppendLine($"=== {page?.GetType().Name} \"{page?.Title}\"{(Window.Navigation.ModalStack.Count > 0 ? " (modal)" : "")}   [{stack}]");
+            foreach (var item in page.ToolbarItems)
+                Touchable(text, "", "toolbar " + (item.Text is { Length: > 0 } ? Quote(item.Text) : "[" + ImageName(item.IconImageSource) + "]"), item);
+            if (NavigationPage.GetTitleView(page) is View titleView)
+                Walk(text, titleView, "", false);
+            Walk(text, page, "", false);
             foreach (var dialog in dialogs.Take(1))
                 text.AppendLine(dialog switch
                 {
@@ -60,6 +61,11 @@ namespace DralaNor.Host
                 text.AppendLine($"! loading {Quote(UserDialogs.LoadingTitle)}");
             if (Snackbar.Current is { } snackbar)
                 Touchable(text, "", $"! snackbar {Quote(snackbar.Text)} action {Quote(snackbar.ActionButtonText)}", snackbar);
+        }
+
+        // What the phone reports aside: what was opened, and what the app left unhandled.
+        void Notices(StringBuilder text)
+        {
             lock (Opened)
                 for (; openedShown < Opened.Count; openedShown++)
                     text.AppendLine("! opened " + Opened[openedShown]);
@@ -234,6 +240,8 @@ namespace DralaNor.Host
         {
             // A number, or a text ("quoted" when it is a number too): the whole text first, then a part.
             var key = verb == "tap" ? (which + " " + value).Trim() : which;
+            if (!int.TryParse(key, out _) || touchable.Count == 0)
+                PageText(new StringBuilder());
             var index = int.TryParse(key, out var number) ? number - 1
                 : touchable.FindIndex(t => t.Text.Contains("\"" + key.Trim('"') + "\"", StringComparison.OrdinalIgnoreCase));
             if (index < 0)
