@@ -9,6 +9,7 @@ using Acr.UserDialogs;
 using CommunityToolkit.Maui.Alerts;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui;
+using Microsoft.Maui.Animations;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Dispatching;
@@ -27,6 +28,7 @@ namespace DralaNor.Host
 
         readonly string dataDir;
         readonly Queue<object> dialogs = new();
+        ITicker ticker;
 
         public MauiApp MauiApp { get; private set; }
         public Application App { get; private set; }
@@ -52,6 +54,7 @@ namespace DralaNor.Host
         {
             dispatcher.Invoke(() =>
             {
+                NewProcess();
                 Android.App.Application.DataDirectory = dataDir;
                 Essentials.Install(dataDir, dispatcher, Open);
                 DispatcherProvider.SetCurrent(dispatcher);
@@ -62,6 +65,10 @@ namespace DralaNor.Host
                 App.Handler = new HostHandler<IApplication>(context);
                 Window = (Window)((IApplication)App).CreateWindow(new ActivationState(context));
                 Window.Handler = new HostHandler<IWindow>(context);
+                // Android runs animations on the main thread, frame by frame.
+                ticker = MauiApp.Services.GetRequiredService<IAnimationManager>().Ticker;
+                var frame = ticker.Fire;
+                ticker.Fire = () => dispatcher.Invoke(frame);
                 var requests = (DialogRequests)DispatchProxy.Create(
                     typeof(Page).Assembly.GetType("Microsoft.Maui.Controls.Platform.IAlertManagerSubscription"), typeof(DialogRequests));
                 requests.Dialogs = dialogs;
@@ -87,7 +94,7 @@ namespace DralaNor.Host
                 Opened.Add(target);
         }
 
-        void Settle() => dispatcher.WaitIdle(() => dialogs.Count > 0 || CrossFingerprint.Pending != null, SettleTimeout);
+        void Settle() => dispatcher.WaitIdle(() => ticker.IsRunning, () => dialogs.Count > 0 || CrossFingerprint.Pending != null, SettleTimeout);
 
         /// <summary>Runs one command as the user would, waits for the app to settle, returns the screen.</summary>
         public string Run(string command)
@@ -153,31 +160,26 @@ namespace DralaNor.Host
 
         void Restart()
         {
-            dispatcher.Invoke(() =>
-            {
-                ((IWindow)Window).Destroying();
-                // A new process: nothing registered, subscribed or shown by the old one is left.
-                foreach (var name in new[] { "DependencyImplementations", "DependencyTypes" })
-                {
-                    var registry = typeof(DependencyService).GetField(name, Any).GetValue(null);
-                    registry.GetType().GetMethod("Clear").Invoke(registry, null);
-                }
-                typeof(DependencyService).GetField("s_initialized", Any).SetValue(null, false);
-                ResetMessagingCenter();
-                ClearEvents(CrossFirebaseCloudMessaging.Current);
-                typeof(UserDialogs).GetProperty(nameof(UserDialogs.LoadingTitle)).SetValue(null, null);
-                typeof(Snackbar).GetProperty(nameof(Snackbar.Current)).SetValue(null, null);
-                dialogs.Clear();
-            });
+            dispatcher.Invoke(() => ((IWindow)Window).Destroying());
+            dialogs.Clear();
             Launch();
         }
 
-        static void ResetMessagingCenter()
+        // A new process: nothing registered, subscribed or shown by an earlier App is left.
+        static void NewProcess()
         {
-            var instance = MessagingCenter.Instance;
-            foreach (var field in instance.GetType().GetFields(Any).Where(f => !f.IsStatic))
-                if (field.GetValue(instance) is System.Collections.IDictionary subscriptions)
-                    subscriptions.Clear();
+            foreach (var name in new[] { "DependencyImplementations", "DependencyTypes" })
+            {
+                var registry = typeof(DependencyService).GetField(name, Any).GetValue(null);
+                registry.GetType().GetMethod("Clear").Invoke(registry, null);
+            }
+            typeof(DependencyService).GetField("s_initialized", Any).SetValue(null, false);
+            var messaging = MessagingCenter.Instance;
+            foreach (var field in messaging.GetType().GetFields(Any).Where(f => !f.IsStatic))
+                (field.GetValue(messaging) as System.Collections.IDictionary)?.Clear();
+            ClearEvents(CrossFirebaseCloudMessaging.Current);
+            typeof(UserDialogs).GetProperty(nameof(UserDialogs.LoadingTitle)).SetValue(null, null);
+            typeof(Snackbar).GetProperty(nameof(Snackbar.Current)).SetValue(null, null);
         }
 
         static void ClearEvents(object source)

@@ -107,17 +107,18 @@ namespace DralaNor.Host
         }
 
         /// <summary>
-        /// Waits until the main thread has nothing queued, no request is on the wire and no async
-        /// handler of the app is still running (or only ones that wait for the user, when <paramref name="userWaited"/> says so).
+        /// Waits until the main thread has nothing queued, no request is on the wire, nothing else is
+        /// <paramref name="busy"/> and no async handler of the app is still running (or only ones
+        /// that wait for the user, when <paramref name="userWaited"/> says so).
         /// </summary>
-        public void WaitIdle(Func<bool> userWaited, int maxMilliseconds = 15000)
+        public void WaitIdle(Func<bool> busy, Func<bool> userWaited, int maxMilliseconds = 15000)
         {
             var quiet = 0;
             var end = Environment.TickCount64 + maxMilliseconds;
             while (quiet < 10 && Environment.TickCount64 < end)
             {
                 Thread.Sleep(10);
-                var idle = Volatile.Read(ref pending) == 0 && Volatile.Read(ref requests) <= 0
+                var idle = Volatile.Read(ref pending) == 0 && Volatile.Read(ref requests) <= 0 && !busy()
                     && (Volatile.Read(ref asyncOperations) <= 0 || userWaited());
                 quiet = idle ? quiet + 1 : 0;
             }
