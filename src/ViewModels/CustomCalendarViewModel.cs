@@ -39,34 +39,37 @@ namespace DralaNor.ViewModels
         public System.Windows.Input.ICommand ChangeDateSelectionCommand { get; set; }
 
         /// <summary>
-        /// The calendar opens on the current month; the arrows move one month back or forward and a
-        /// tapped day goes through ChangeDateSelection.
+        /// The booking form's month calendar: the arrows move one month, only the parent's
+        /// bookable days are enabled (formatCalendar), and a tapped day goes back to the parent.
+        /// Colours follow the app's palette (App.xaml).
         /// </summary>
-        public CustomCalendarViewModel(ScheduleAppointmentViewModel parentVM)
+        public CustomCalendarViewModel(ScheduleAppointmentViewModel parent)
         {
-            this.parentVM = parentVM;
+            parentVM = parent;
             Calendar = new XCalendar.Core.Models.Calendar<XCalendar.Core.Models.CalendarDay>();
+            NavigationTimeUnit = "Month";
+            CalendarIsVisible = true;
             ForwardsNavigationAmount = 1;
             BackwardsNavigationAmount = -1;
             DayAutoSetStyleBasedOnDayState = true;
+            NavigationHeightRequest = 50;
             DayNamesHeightRequest = 25;
             DaysViewHeightRequest = 270;
-            NavigationHeightRequest = 45;
-            DayHeightRequest = 45;
-            DayWidthRequest = 45;
+            DayHeightRequest = 40;
+            DayWidthRequest = 40;
 
             CalendarBackgroundColor = Colors.White;
-            NavigationBackgroundColor = (Color)Application.Current.Resources["PrimaryColor"];
+            NavigationBackgroundColor = Color.FromArgb("#63B2E5");
             NavigationTextColor = Colors.White;
             NavigationArrowColor = Colors.White;
             NavigationArrowBackgroundColor = Colors.Transparent;
-            DayCurrentMonthBackgroundColor = (Color)Application.Current.Resources["PrimaryBgColor"];
-            DayCurrentMonthTextColor = Colors.Black;
-            DayTodayBackgroundColor = Colors.White;
-            DayTodayTextColor = (Color)Application.Current.Resources["PrimaryColor"];
-            DaySelectedBackgroundColor = (Color)Application.Current.Resources["PrimaryColor"];
+            DayCurrentMonthBackgroundColor = Color.FromArgb("#E5F7FC");
+            DayCurrentMonthTextColor = Color.FromArgb("#009AE2");
+            DayTodayBackgroundColor = Colors.Transparent;
+            DayTodayTextColor = Color.FromArgb("#87868A");
+            DaySelectedBackgroundColor = Color.FromArgb("#63B2E5");
             DaySelectedTextColor = Colors.White;
-            DayInvalidBackgroundColor = Colors.White;
+            DayInvalidBackgroundColor = Colors.Transparent;
             DayInvalidTextColor = Colors.LightGray;
 
             NavigateCalendarCommand = new Command<int>(NavigateCalendar);

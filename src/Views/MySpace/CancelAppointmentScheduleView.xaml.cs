@@ -11,7 +11,6 @@ using Acr.UserDialogs;
 namespace DralaNor.Views.MySpace;
 
 [XamlCompilation(XamlCompilationOptions.Compile)]
-[XamlFilePath("Views\\MySpace\\Appointments\\CancelAppointmentScheduleView.xaml")]
 
 public partial class CancelAppointmentScheduleView : ContentView
 {
