@@ -43,9 +43,13 @@ namespace DralaNor.Host
 
         AndroidHost(string dataDir) => this.dataDir = Directory.CreateDirectory(dataDir).FullName;
 
+        static AndroidHost last;
+
         public static AndroidHost Start(string dataDir)
         {
-            var host = new AndroidHost(dataDir);
+            // A new start in the same process (the tests) is a new process for the app.
+            last?.Shutdown();
+            var host = last = new AndroidHost(dataDir);
             host.Launch();
             return host;
         }
@@ -160,9 +164,14 @@ namespace DralaNor.Host
 
         void Restart()
         {
+            Shutdown();
+            Launch();
+        }
+
+        void Shutdown()
+        {
             dispatcher.Invoke(() => ((IWindow)Window).Destroying());
             dialogs.Clear();
-            Launch();
         }
 
         // A new process: nothing registered, subscribed or shown by an earlier App is left.
