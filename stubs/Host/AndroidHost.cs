@@ -3,6 +3,7 @@
 // MauiProgram.CreateMauiApp() as MainApplication does, gives the App its window and sends it the
 // lifecycle Android sends (start, sleep, resume). The user's taps and typing arrive as commands and
 // the screen is shown as text (ScreenText.cs). Used by Program.cs and in-process by the tests.
+using System.Globalization;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Acr.UserDialogs;
@@ -174,9 +175,12 @@ namespace DralaNor.Host
             dialogs.Clear();
         }
 
-        // A new process: nothing registered, subscribed or shown by an earlier App is left.
+        // A new process: nothing registered, subscribed or shown by an earlier App is left, and
+        // the culture is the phone's locale (Catalan).
         static void NewProcess()
         {
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo("ca-ES");
+            CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = CultureInfo.DefaultThreadCurrentCulture;
             foreach (var name in new[] { "DependencyImplementations", "DependencyTypes" })
             {
                 var registry = typeof(DependencyService).GetField(name, Any).GetValue(null);
