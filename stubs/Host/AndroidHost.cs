@@ -13,6 +13,8 @@ using Microsoft.Maui;
 using Microsoft.Maui.Animations;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Internals;
+using Microsoft.Maui.Devices;
+using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Dispatching;
 using Microsoft.Maui.Handlers;
 using Microsoft.Maui.Hosting;
@@ -78,11 +80,15 @@ namespace DralaNor.Host
                     typeof(Page).Assembly.GetType("Microsoft.Maui.Controls.Platform.IAlertManagerSubscription"), typeof(DialogRequests));
                 requests.Dialogs = dialogs;
                 var alertManager = typeof(Window).GetProperty("AlertManager", Any).GetValue(Window);
-                // A page the phone shows has a platform view: then it can show alerts, and the
-                // window's alert manager (unsubscribed at each page change) subscribes again.
+                // A page the phone shows has a platform view laid out on the screen: then it can
+                // show alerts, and the window's alert manager (unsubscribed at each page change)
+                // subscribes again.
+                var display = DeviceDisplay.MainDisplayInfo;
                 App.PageAppearing += (_, page) =>
                 {
                     page.IsPlatformEnabled = true;
+                    ((IView)page).Measure(display.Width / display.Density, display.Height / display.Density);
+                    ((IView)page).Arrange(new Rect(0, 0, display.Width / display.Density, display.Height / display.Density));
                     alertManager.GetType().GetField("_subscription", Any).SetValue(alertManager, requests);
                 };
 

@@ -247,7 +247,7 @@ namespace DralaNor.Host
             if (index < 0)
                 index = touchable.FindIndex(t => t.Text.Contains(key.Trim('"'), StringComparison.OrdinalIgnoreCase));
             if (index < 0 || index >= touchable.Count)
-                return $"nothing to {verb} at {which}";
+                return $"nothing to {verb} at {key}";
             var target = touchable[index].Target;
             if (target is VisualElement { IsEnabled: false })
                 return $"{touchable[index].Text}: disabled";
