@@ -3,14 +3,18 @@
 // MauiProgram.CreateMauiApp() as MainApplication does, gives the App its window and sends it the
 // lifecycle Android sends (start, sleep, resume). The user's taps and typing arrive as commands and
 // the screen is shown as text (ScreenText.cs). Used by Program.cs and in-process by the tests.
+using System.Globalization;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Acr.UserDialogs;
 using CommunityToolkit.Maui.Alerts;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui;
+using Microsoft.Maui.Animations;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Internals;
+using Microsoft.Maui.Devices;
+using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Dispatching;
 using Microsoft.Maui.Handlers;
 using Microsoft.Maui.Hosting;
@@ -27,6 +31,7 @@ namespace DralaNor.Host
 
         readonly string dataDir;
         readonly Queue<object> dialogs = new();
+        ITicker ticker;
 
         public MauiApp MauiApp { get; private set; }
         public Application App { get; private set; }
@@ -56,6 +61,7 @@ namespace DralaNor.Host
         {
             dispatcher.Invoke(() =>
             {
+                NewProcess();
                 Android.App.Application.DataDirectory = dataDir;
                 Essentials.Install(dataDir, dispatcher, Open);
                 DispatcherProvider.SetCurrent(dispatcher);
@@ -64,15 +70,27 @@ namespace DralaNor.Host
                 var context = new MauiContext(MauiApp.Services);
                 App = (Application)MauiApp.Services.GetRequiredService<IApplication>();
                 App.Handler = new HostHandler<IApplication>(context);
-                // A page the phone shows has a platform view: that is when it can show alerts.
-                App.PageAppearing += (_, page) => page.IsPlatformEnabled = true;
                 Window = (Window)((IApplication)App).CreateWindow(new ActivationState(context));
                 Window.Handler = new HostHandler<IWindow>(context);
+                // Android runs animations on the main thread, frame by frame.
+                ticker = MauiApp.Services.GetRequiredService<IAnimationManager>().Ticker;
+                var frame = ticker.Fire;
+                ticker.Fire = () => dispatcher.Invoke(frame);
                 var requests = (DialogRequests)DispatchProxy.Create(
                     typeof(Page).Assembly.GetType("Microsoft.Maui.Controls.Platform.IAlertManagerSubscription"), typeof(DialogRequests));
                 requests.Dialogs = dialogs;
                 var alertManager = typeof(Window).GetProperty("AlertManager", Any).GetValue(Window);
-                alertManager.GetType().GetField("_subscription", Any).SetValue(alertManager, requests);
+                // A page the phone shows has a platform view laid out on the screen: then it can
+                // show alerts, and the window's alert manager (unsubscribed at each page change)
+                // subscribes again.
+                var display = DeviceDisplay.MainDisplayInfo;
+                App.PageAppearing += (_, page) =>
+                {
+                    page.IsPlatformEnabled = true;
+                    ((IView)page).Measure(display.Width / display.Density, display.Height / display.Density);
+                    ((IView)page).Arrange(new Rect(0, 0, display.Width / display.Density, display.Height / display.Density));
+                    alertManager.GetType().GetField("_subscription", Any).SetValue(alertManager, requests);
+                };
 
                 IWindow window = Window;
                 window.Created();
@@ -87,7 +105,7 @@ namespace DralaNor.Host
                 Opened.Add(target);
         }
 
-        void Settle() => dispatcher.WaitIdle(() => dialogs.Count > 0 || CrossFingerprint.Pending != null, SettleTimeout);
+        void Settle() => dispatcher.WaitIdle(() => ticker.IsRunning, () => dialogs.Count > 0 || CrossFingerprint.Pending != null, SettleTimeout);
 
         /// <summary>Runs one command as the user would, waits for the app to settle, returns the screen.</summary>
         public string Run(string command)
@@ -159,30 +177,28 @@ namespace DralaNor.Host
 
         void Shutdown()
         {
-            dispatcher.Invoke(() =>
-            {
-                ((IWindow)Window).Destroying();
-                // A new process: nothing registered, subscribed or shown by the old one is left.
-                foreach (var name in new[] { "DependencyImplementations", "DependencyTypes" })
-                {
-                    var registry = typeof(DependencyService).GetField(name, Any).GetValue(null);
-                    registry.GetType().GetMethod("Clear").Invoke(registry, null);
-                }
-                typeof(DependencyService).GetField("s_initialized", Any).SetValue(null, false);
-                ResetMessagingCenter();
-                ClearEvents(CrossFirebaseCloudMessaging.Current);
-                typeof(UserDialogs).GetProperty(nameof(UserDialogs.LoadingTitle)).SetValue(null, null);
-                typeof(Snackbar).GetProperty(nameof(Snackbar.Current)).SetValue(null, null);
-                dialogs.Clear();
-            });
+            dispatcher.Invoke(() => ((IWindow)Window).Destroying());
+            dialogs.Clear();
         }
 
-        static void ResetMessagingCenter()
+        // A new process: nothing registered, subscribed or shown by an earlier App is left, and
+        // the culture is the phone's locale (Catalan).
+        static void NewProcess()
         {
-            var instance = MessagingCenter.Instance;
-            foreach (var field in instance.GetType().GetFields(Any).Where(f => !f.IsStatic))
-                if (field.GetValue(instance) is System.Collections.IDictionary subscriptions)
-                    subscriptions.Clear();
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo("ca-ES");
+            CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = CultureInfo.DefaultThreadCurrentCulture;
+            foreach (var name in new[] { "DependencyImplementations", "DependencyTypes" })
+            {
+                var registry = typeof(DependencyService).GetField(name, Any).GetValue(null);
+                registry.GetType().GetMethod("Clear").Invoke(registry, null);
+            }
+            typeof(DependencyService).GetField("s_initialized", Any).SetValue(null, false);
+            var messaging = MessagingCenter.Instance;
+            foreach (var field in messaging.GetType().GetFields(Any).Where(f => !f.IsStatic))
+                (field.GetValue(messaging) as System.Collections.IDictionary)?.Clear();
+            ClearEvents(CrossFirebaseCloudMessaging.Current);
+            typeof(UserDialogs).GetProperty(nameof(UserDialogs.LoadingTitle)).SetValue(null, null);
+            typeof(Snackbar).GetProperty(nameof(Snackbar.Current)).SetValue(null, null);
         }
 
         static void ClearEvents(object source)
