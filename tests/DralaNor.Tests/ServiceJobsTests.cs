@@ -1,0 +1,113 @@
+using DralaNor.Server;
+
+namespace DralaNor.Tests
+{
+    public class ServiceJobsTests
+    {
+        [Fact]
+        public void J22_SignedInMessageReachesTheServerAndABlankOneIsRefused()
+        {
+            using var app = new AppSession();
+            app.SignIn();
+            app.Run("tap 1", "tap Formulari de contacte");
+
+            Assert.Contains("No es pot enviar perquè el missatge és buit.", app.Run("tap Enviar"));
+            Assert.Contains("=== ContactPage", app.Run("answer yes"));
+            Assert.Empty(app.Data.Messages);
+
+            var screen = app.Run("type 6 Voldria canviar de metge.", "tap Enviar");
+
+            Assert.Contains("=== SuccessContactMessageSend", screen);
+            Assert.Equal(new Message("message", "anna.puig@example.com", "Voldria canviar de metge."), Assert.Single(app.Data.Messages));
+        }
+
+        [Fact]
+        public void J22_AnonymousMessageFromTheSignUpPage()
+        {
+            using var app = new AppSession();
+            app.Run("tap Usuari nou", "tap Tens problemes?", "type 6 Laia Serra", "type 7 laia.serra@example.com");
+
+            var screen = app.Run("type 8 No em puc registrar.", "tap Enviar");
+
+            Assert.Contains("=== SuccessContactMessageSend", screen);
+            Assert.Equal(new Message("anonymous", "Laia Serra <laia.serra@example.com>", "No em puc registrar."), Assert.Single(app.Data.Messages));
+        }
+
+        [Fact]
+        public void J23_OpeningMarksReadAndAPrivatePushOpensBehindTheLock()
+        {
+            using var app = new AppSession();
+            app.SignIn();
+            var screen = app.Run("tap 2");
+            Assert.Contains("[1] toolbar \"1\"", screen);
+            Assert.Contains("Anna Puig Soler | Cita programada", screen);
+
+            app.Run("tap 2");
+            Assert.DoesNotContain(app.Data.User("anna.puig@example.com").Notifications, n => n.IsUnread);
+
+            app.Run("back", "sleep", "pushtap id=N10 type=APPOINTMENT_NEW id_patient=P1 id_appointment=A3 title=Cita message=\"Teniu una nova cita.\"");
+            Assert.Contains("=== LockScreenPage", app.Run("resume"));
+            screen = app.Run("type 1 1234", "tap OK");
+            Assert.Contains("snackbar \"Teniu una nova cita.\"", screen);
+            Assert.Contains("=== AppointmentsPage", app.Run("tap Veure"));
+        }
+
+        [Fact]
+        public void J24_SpanishSavesTheLocaleAndRestartsOnMySpace()
+        {
+            using var app = new AppSession();
+            app.SignIn();
+            app.Run("tap 1", "tap Configuració", "toggle 3");
+
+            var screen = app.Run("tap Desar");
+
+            Assert.Contains("=== MySpacePage \"Inicio\"", screen);
+            Assert.Equal("es_ES", (string)app.Data.User("anna.puig@example.com").User["Locale"]);
+        }
+
+        [Fact]
+        public void J25_UnsubscribeRemovesTheUserAndWipesTheSession()
+        {
+            using var app = new AppSession();
+            app.SignIn();
+            app.Run("tap 1", "tap Donar-se de baixa", "type 2 anna.puig@example.com", "tap 3");
+
+            var screen = app.Run("tap 1", "wait 300");
+
+            Assert.Contains("=== LogInPage", screen);
+            Assert.Null(app.Data.User("anna.puig@example.com"));
+            Assert.Empty(app.Data.Tokens);
+        }
+
+        [Fact]
+        public void J26_LogOutOnlyWhenConfirmed()
+        {
+            using var app = new AppSession();
+            app.SignIn();
+
+            app.Run("tap 1", "tap Tancar sessió");
+            Assert.Contains("=== MySpacePage", app.Run("answer no"));
+            Assert.Single(app.Data.Tokens);
+
+            app.Run("tap 1", "tap Tancar sessió");
+            Assert.Contains("=== LogInPage", app.Run("answer yes"));
+            Assert.Empty(app.Data.Tokens);
+        }
+
+        [Fact]
+        public void J27_RenewedOnResumeAndClosedWhenTheServerRevokes()
+        {
+            using var app = new AppSession();
+            app.SignIn();
+            var token = Assert.Single(app.Data.Tokens).Key;
+
+            app.Run("sleep", "resume");
+            Assert.NotEqual(token, app.Data.Tokens.Keys.Last());
+
+            app.Data.Tokens.Clear();
+            var screen = app.Run("sleep", "resume");
+
+            Assert.Contains("=== LogInPage", screen);
+        }
+    }
+}
