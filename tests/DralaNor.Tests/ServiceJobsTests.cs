@@ -92,6 +92,7 @@ namespace DralaNor.Tests
             app.Run("tap 1", "tap Tancar sessió");
             Assert.Contains("=== LogInPage", app.Run("answer yes"));
             Assert.Empty(app.Data.Tokens);
+            Assert.Null(Assert.Single(app.Data.Devices.Values).Uid);
         }
 
         [Fact]

@@ -435,12 +435,10 @@ public partial class SideMenu : ContentView
             AuthRestAPIClientService authService = DependencyService.Get<AuthRestAPIClientService>();
             DeviceRestAPIClientService deviceService = DependencyService.Get<DeviceRestAPIClientService>();
 
-            // The result of this call is not awaited, so the unbind request starts right after it,
-            // and any failure in it is not observed here.
-            authService.RemoteLogout();
-            // A failed unbind is swallowed by the catch below, so the device may stay bound
-            // without the user being told.
+            // The unbind needs the session's token, which the logout revokes, so it goes first.
             await deviceService.RequestUnbindDevice(App.deviceId); 
+            // The result of this call is not awaited, and any failure in it is not observed here.
+            authService.RemoteLogout();
         }
         catch (Exception)
         {
