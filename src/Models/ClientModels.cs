@@ -1019,11 +1019,23 @@ namespace DralaNor.Models
         public ImageSource ImageView { get; set; }
     }
 
-    public class LanguageConfig
+    public class LanguageConfig : INotifyPropertyChanged
     {
+        private bool _selected;
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
         public string language { get; set; }
         public string keyLang { get; set; }
-        public bool selected { get; set; }
+        public bool selected
+        {
+            get => _selected;
+            set
+            {
+                _selected = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(selected)));
+            }
+        }
     }
 
     public class FaqItem : INotifyPropertyChanged

@@ -186,7 +186,6 @@ namespace DralaNor.Host
         static void NewProcess()
         {
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo("ca-ES");
-            CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = CultureInfo.DefaultThreadCurrentCulture;
             foreach (var name in new[] { "DependencyImplementations", "DependencyTypes" })
             {
                 var registry = typeof(DependencyService).GetField(name, Any).GetValue(null);

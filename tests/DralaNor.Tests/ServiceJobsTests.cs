@@ -53,16 +53,22 @@ namespace DralaNor.Tests
         }
 
         [Fact]
-        public void J24_SpanishSavesTheLocaleAndRestartsOnMySpace()
+        public void J24_LanguageSwitchSavesTheLocaleAndRestartsOnMySpace()
         {
             using var app = new AppSession();
             app.SignIn();
-            app.Run("tap 1", "tap Configuració", "toggle 3");
+            app.Run("tap 1", "tap Configuració");
+            Assert.Contains("[2] checkbox off", app.Run("toggle 3"));
 
             var screen = app.Run("tap Desar");
 
             Assert.Contains("=== MySpacePage \"Inicio\"", screen);
             Assert.Equal("es_ES", (string)app.Data.User("anna.puig@example.com").User["Locale"]);
+
+            screen = app.Run("tap 1", "tap Configuración", "toggle 2", "tap Guardar");
+
+            Assert.Contains("=== MySpacePage \"Inici\"", screen);
+            Assert.Equal("ca_ES", (string)app.Data.User("anna.puig@example.com").User["Locale"]);
         }
 
         [Fact]
