@@ -25,6 +25,21 @@ namespace DralaNor.ViewModels
         public bool saveEnabled => languages.FindIndex(x => x.selected) > -1;
         public Command SaveLanguageCommand { get; private set; }
 
+        /// <summary>
+        /// The device's subscription to the news group; switching it changes it on the server.
+        /// </summary>
+        public bool newsSubscribed
+        {
+            get => DependencyService.Get<GroupSubscriptionsClientService>().IsSubscribed("news");
+            set
+            {
+                if (value)
+                    DependencyService.Get<GroupSubscriptionsClientService>().SubscribeTo("news");
+                else
+                    DependencyService.Get<GroupSubscriptionsClientService>().UnsubscribeFrom("news");
+            }
+        }
+
         public SettingsViewModel()
         {
             service = DependencyService.Get<UserRestAPIClientService>();

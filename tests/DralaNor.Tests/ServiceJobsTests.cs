@@ -69,6 +69,12 @@ namespace DralaNor.Tests
 
             Assert.Contains("=== MySpacePage \"Inici\"", screen);
             Assert.Equal("ca_ES", (string)app.Data.User("anna.puig@example.com").User["Locale"]);
+
+            var topics = Assert.Single(app.Data.Devices.Values).Topics;
+            app.Run("tap 1", "tap Configuració", "toggle 5");
+            Assert.DoesNotContain("news", topics);
+            app.Run("toggle 5");
+            Assert.Contains("news", topics);
         }
 
         [Fact]
