@@ -82,12 +82,16 @@ namespace DralaNor.Tests
         {
             using var app = new AppSession();
             app.SignIn();
-            app.Run("tap 1", "tap Donar-se de baixa", "type 2 anna.puig@example.com", "tap 3");
+            app.Run("tap 1", "tap Donar-se de baixa", "type 2 anna@example.com", "type 3 Canvio de ciutat.");
 
-            var screen = app.Run("tap 1", "wait 300");
+            Assert.Contains("No és el teu usuari", app.Run("tap 4", "tap 1"));
+            Assert.NotNull(app.Data.User("anna.puig@example.com"));
+
+            var screen = app.Run("tap 6", "type 2 anna.puig@example.com", "tap 4", "tap 1");
 
             Assert.Contains("=== LogInPage", screen);
             Assert.Null(app.Data.User("anna.puig@example.com"));
+            Assert.Equal(new Message("unsubscribe", "anna.puig@example.com", "Canvio de ciutat."), Assert.Single(app.Data.Messages));
             Assert.Empty(app.Data.Tokens);
         }
 
