@@ -1,4 +1,6 @@
 using DralaNor.Server;
+using DralaNor.Services;
+using Microsoft.Maui.Controls;
 
 namespace DralaNor.Tests
 {
@@ -38,11 +40,12 @@ namespace DralaNor.Tests
         {
             using var app = new AppSession();
             app.SignIn();
-            var screen = app.Run("tap 2");
+            var screen = app.Run("push id=N9 type=GENERIC title=\"Nou horari\" message=\"Obrim dissabtes.\"", "tap 2");
             Assert.Contains("[1] toolbar \"1\"", screen);
-            Assert.Contains("Anna Puig Soler | Cita programada", screen);
+            Assert.Contains("[2] item \"Nou horari\"", screen);
+            Assert.Contains("[4] item \"Anna Puig Soler | Cita programada\"", screen);
 
-            app.Run("tap 2");
+            app.Run("tap 4");
             Assert.DoesNotContain(app.Data.User("anna.puig@example.com").Notifications, n => n.IsUnread);
 
             app.Run("back", "sleep", "pushtap id=N10 type=APPOINTMENT_NEW id_patient=P1 id_appointment=A3 title=Cita message=\"Teniu una nova cita.\"");
@@ -112,19 +115,26 @@ namespace DralaNor.Tests
         }
 
         [Fact]
-        public void J27_RenewedOnResumeAndClosedWhenTheServerRevokes()
+        public void J27_RenewedOnStartAndResumeAndClosedWhenTheServerRevokes()
         {
             using var app = new AppSession();
             app.SignIn();
-            var token = Assert.Single(app.Data.Tokens).Key;
+            var storage = DependencyService.Get<SecureStorageService>();
+            var token = storage.GetValue("jwt");
 
-            app.Run("sleep", "resume");
-            Assert.NotEqual(token, app.Data.Tokens.Keys.Last());
+            Assert.Contains("Has oblidat el PIN?", app.Run("restart"));
+            var renewed = storage.GetValue("jwt");
+            Assert.NotEqual(token, renewed);
+            Assert.Contains(renewed, app.Data.Tokens.Keys);
+
+            app.Run("type 3 1234", "tap OK", "sleep", "resume");
+            Assert.NotEqual(renewed, storage.GetValue("jwt"));
 
             app.Data.Tokens.Clear();
             var screen = app.Run("sleep", "resume");
 
             Assert.Contains("=== LogInPage", screen);
+            Assert.False(storage.HasKey("jwt"));
         }
     }
 }
