@@ -12,6 +12,7 @@ namespace DralaNor.Tests
             using var app = new AppSession();
             app.SignIn();
             app.Run("tap 1", "tap Formulari de contacte");
+            Assert.Contains("Com puc demanar una cita? | ×", app.Run("tap 2"));
 
             Assert.Contains("No es pot enviar perquè el missatge és buit.", app.Run("tap Enviar"));
             Assert.Contains("=== ContactPage", app.Run("answer yes"));
