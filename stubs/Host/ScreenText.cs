@@ -265,10 +265,10 @@ namespace DralaNor.Host
                     button.Released();
                     break;
                 case ("tap" or "toggle", Switch toggle):
-                    toggle.IsToggled = !toggle.IsToggled;
+                    ((ISwitch)toggle).IsOn = !toggle.IsToggled; // as the platform view reports it: a OneWay binding stays
                     break;
                 case ("tap" or "toggle", CheckBox check):
-                    check.IsChecked = !check.IsChecked;
+                    ((ICheckBox)check).IsChecked = !check.IsChecked;
                     break;
                 case ("tap", (ListView list, int row, Cell cell)):
                     list.NotifyRowTapped(row, cell);

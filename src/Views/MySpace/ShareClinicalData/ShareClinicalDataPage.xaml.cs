@@ -41,6 +41,14 @@ public partial class ShareClinicalDataPage : ELNELORContentPage
         vm.updateView();
     }
 
+    void AccessType_CheckedChanged(System.Object sender, Microsoft.Maui.Controls.CheckedChangedEventArgs e)
+    {
+        // Only the user's own changes count: the other box following the new access type is not one.
+        var type = sender == checkReadonly ? "READ" : "EDIT";
+        if (e.Value != (type == "READ" ? vm.CurrentShareInfoPermission.ReadOnly : vm.CurrentShareInfoPermission.Edition))
+            vm.changeAccessType(type, e.Value);
+    }
+
     public override async void AnimateSideMenu(System.Object sender, System.EventArgs e)
     {
         var X = DeviceWidth;
