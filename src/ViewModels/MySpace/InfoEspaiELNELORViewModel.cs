@@ -133,8 +133,7 @@ namespace DralaNor.ViewModels.MySpace
 
         /// <summary>
         /// Any filter type other than "Reports" filters diagnostic tests. A record matches when any
-        /// of type, hospital, date text or doctor contains the search text; fields are lower-cased
-        /// but the search text is not, so an upper-case search term matches nothing.
+        /// of type, hospital, date text or doctor contains the search text, both sides lower-cased.
         /// </summary>
         public void ExecuteFilter(string typeOfFilter)
         {
@@ -144,20 +143,20 @@ namespace DralaNor.ViewModels.MySpace
                 // every record.
                 ClinicalReportsObs = new ObservableCollection<ClinicalReport>
                     (ClinicalReports.FindAll(x => 
-                        (!string.IsNullOrEmpty(x.Type) && x.Type.ToLower().Contains(searchClinicalReports)) ||
-                        (!string.IsNullOrEmpty(x.HospitalName) && x.HospitalName.ToLower().Contains(searchClinicalReports)) ||
-                        (!string.IsNullOrEmpty(x.DateString) && x.DateString.ToLower().Contains(searchClinicalReports)) ||
-                        (!string.IsNullOrEmpty(x.DoctorName) && x.DoctorName.ToLower().Contains(searchClinicalReports))
+                        (!string.IsNullOrEmpty(x.Type) && x.Type.ToLower().Contains(searchClinicalReports.ToLower())) ||
+                        (!string.IsNullOrEmpty(x.HospitalName) && x.HospitalName.ToLower().Contains(searchClinicalReports.ToLower())) ||
+                        (!string.IsNullOrEmpty(x.DateString) && x.DateString.ToLower().Contains(searchClinicalReports.ToLower())) ||
+                        (!string.IsNullOrEmpty(x.DoctorName) && x.DoctorName.ToLower().Contains(searchClinicalReports.ToLower()))
                     ));
                 OnPropertyChanged("ClinicalReportsObs");
             } else
             {
                 DiagnosticTestsObs = new ObservableCollection<DiagnosticTest>
                     (DiagnosticTests.FindAll(x =>
-                        (!string.IsNullOrEmpty(x.Type) && x.Type.ToLower().Contains(searchDiagnosticTests)) ||
-                        (!string.IsNullOrEmpty(x.HospitalName) && x.HospitalName.ToLower().Contains(searchDiagnosticTests)) ||
-                        (!string.IsNullOrEmpty(x.DateString) && x.DateString.ToLower().Contains(searchDiagnosticTests)) ||
-                        (!string.IsNullOrEmpty(x.DoctorName) && x.DoctorName.ToLower().Contains(searchDiagnosticTests))
+                        (!string.IsNullOrEmpty(x.Type) && x.Type.ToLower().Contains(searchDiagnosticTests.ToLower())) ||
+                        (!string.IsNullOrEmpty(x.HospitalName) && x.HospitalName.ToLower().Contains(searchDiagnosticTests.ToLower())) ||
+                        (!string.IsNullOrEmpty(x.DateString) && x.DateString.ToLower().Contains(searchDiagnosticTests.ToLower())) ||
+                        (!string.IsNullOrEmpty(x.DoctorName) && x.DoctorName.ToLower().Contains(searchDiagnosticTests.ToLower()))
                     ));
                 OnPropertyChanged("DiagnosticTestsObs");
             }
