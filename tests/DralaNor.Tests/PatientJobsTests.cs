@@ -1,0 +1,145 @@
+namespace DralaNor.Tests
+{
+    public class PatientJobsTests
+    {
+        [Fact]
+        public void J15_AnotherPatientBecomesActiveOnTheServerAndOnTheDashboard()
+        {
+            using var app = new AppSession();
+            app.SignIn();
+
+            var screen = app.Run("tap Usuaris", "tap 5", "tap Canviar de pacient");
+
+            Assert.Equal("P2", app.Data.User("anna.puig@example.com").Active);
+            Assert.Contains("=== MySpacePage", screen);
+            Assert.Contains("tap \"Pau Puig Vidal\"", screen);
+        }
+
+        [Fact]
+        public void J16_APermissionIsAddedChangedAndRemovedOnTheServer()
+        {
+            using var app = new AppSession();
+            app.SignIn();
+            var shared = app.Data.Patient("P1").Shared;
+
+            var screen = app.Run("tap Usuaris", "tap Compartir dades clíniques", "type 2 jordi.vila@example.com", "toggle 3", "tap Desar");
+            Assert.Contains("! alert \"Compartit correctament\"", screen);
+            app.Run("answer yes");
+            Assert.Equal("ALLOWED_READ", Assert.Single(shared, p => p.Id == "P4").AccessType);
+
+            screen = app.Run("tap 8", "toggle 4", "tap Desar", "answer yes");
+            Assert.Equal("ALLOWED", Assert.Single(shared).AccessType);
+            Assert.Contains("item \"jordi.vila@example.com", screen);
+
+            // The pop-up's NO keeps the permission, SÍ removes it.
+            screen = app.Run("tap 7", "tap NO");
+            Assert.DoesNotContain("Segur que vols eliminar", screen);
+            Assert.Single(shared);
+            screen = app.Run("tap 7", "tap SÍ");
+            Assert.Empty(shared);
+            Assert.Contains("En aquest moment no comparteixes les teves dades amb cap usuari.", screen);
+        }
+
+        [Fact]
+        public void J16_AnUnknownUserIsNotFoundAndNothingIsShared()
+        {
+            using var app = new AppSession();
+            app.SignIn();
+
+            var screen = app.Run("tap Usuaris", "tap Compartir dades clíniques", "type 2 nobody@example.com", "toggle 3", "tap Desar");
+
+            Assert.Contains("! alert \"No s'ha pogut compartir\": \"No s'ha trobat l'usuari.\"", screen);
+            app.Run("answer yes");
+            Assert.Empty(app.Data.Patient("P1").Shared);
+        }
+
+        [Fact]
+        public void J17_PhoneAndAddressChangeOnTheServerAndThePostalCodeGivesTheCity()
+        {
+            using var app = new AppSession();
+            app.SignIn();
+
+            var screen = app.Run("tap Canviar les dades personals", "type 17 699111222", "type 8 Gran de Sant Andreu", "type 13 08201");
+            Assert.Contains("[14] entry \"\": \"Sabadell\"", screen);
+            screen = app.Run("tap Desar");
+
+            Assert.Contains("=== PopUpPage", screen);
+            Assert.Contains("Les teves dades personals s'han modificat correctament.", screen);
+            var user = app.Data.User("anna.puig@example.com").User;
+            Assert.Equal("Gran de Sant Andreu", (string)user["Address"]["Street"]);
+            Assert.Equal("Sabadell", (string)user["Address"]["Location"]["Town"]);
+            Assert.Contains(user["Phones"].AsArray(), p => (string)p["Number"] == "699111222" && (string)p["Type"] == "MOBILE");
+        }
+
+        [Fact]
+        public void J17_AnEmptiedRequiredFieldIsNamedAndNothingIsSent()
+        {
+            using var app = new AppSession();
+            app.SignIn();
+
+            var screen = app.Run("tap Canviar les dades personals", "type 2 ", "tap Desar");
+
+            Assert.Contains("No s'han pogut actualitzar les dades personals | Cal omplir el nom.", screen);
+            Assert.Equal("Anna", (string)app.Data.User("anna.puig@example.com").User["Name"]);
+        }
+
+        [Fact]
+        public void J18_ReportsAndTestsAreFilteredAndOpenedAsPdf()
+        {
+            using var app = new AppSession();
+            app.SignIn();
+
+            var screen = app.Run("tap Documents", "type 11 Alta");
+            Assert.Contains("item \"Informe d'alta", screen);
+            Assert.DoesNotContain("Informe de consulta", screen);
+            app.Run("tap 13");
+            Assert.EndsWith("R1.pdf", app.Host.Opened.Last());
+
+            screen = app.Run("toggle 10");
+            Assert.Contains("Analítica de sang", screen);
+            Assert.Contains("Ressonància magnètica", screen);
+            app.Run("type 11 Sang", "tap 13");
+            Assert.EndsWith("T1.pdf", app.Host.Opened.Last());
+        }
+
+        [Fact]
+        public void J19_ThePromotionsOfTheLanguageAndOneInDetail()
+        {
+            using var app = new AppSession();
+            app.SignIn();
+
+            var screen = app.Run("tap Notícies");
+            Assert.Contains("Revisió cardiològica | Cuida el teu cor", screen);
+            Assert.Contains("Fisioteràpia | Bons de cinc sessions", screen);
+
+            screen = app.Run("tap 2");
+            Assert.Contains("=== PromotionDetailsPage", screen);
+            Assert.Contains("Inclou electrocardiograma", screen);
+        }
+
+        [Fact]
+        public void J20_TheHospitalPageOpensTheMapAddress()
+        {
+            using var app = new AppSession();
+            app.SignIn();
+
+            var screen = app.Run("tap 1", "tap El teu hospital");
+            Assert.Contains("\"Hospital ELNELOR Barcelona\"", screen);
+            Assert.Contains("Carrer de Provença, 120", screen);
+
+            app.Run("tap Com arribar-hi");
+            Assert.Contains("maps.google.com/maps?&z=10&q=41.3870+2.1490", app.Host.Opened.Last());
+        }
+
+        [Fact]
+        public void J21_TheLegalNoticeOfTheLanguageFromTheLogInPage()
+        {
+            using var app = new AppSession();
+
+            var screen = app.Run("tap Avís legal");
+
+            Assert.Contains("=== LegalNoticePage", screen);
+            Assert.Contains("Aquesta aplicació és del grup hospitalari ELNELOR.", screen);
+        }
+    }
+}
