@@ -264,8 +264,9 @@ namespace DralaNor.Host
                     button.Clicked();
                     button.Released();
                     break;
+                // Set as the platform view reports a touch, so a OneWay binding on it keeps working.
                 case ("tap" or "toggle", Switch toggle):
-                    ((ISwitch)toggle).IsOn = !toggle.IsToggled; // as the platform view reports it: a OneWay binding stays
+                    ((ISwitch)toggle).IsOn = !toggle.IsToggled;
                     break;
                 case ("tap" or "toggle", CheckBox check):
                     ((ICheckBox)check).IsChecked = !check.IsChecked;
