@@ -264,11 +264,12 @@ namespace DralaNor.Host
                     button.Clicked();
                     button.Released();
                     break;
+                // Set as the platform view reports a touch, so a OneWay binding on it keeps working.
                 case ("tap" or "toggle", Switch toggle):
-                    toggle.IsToggled = !toggle.IsToggled;
+                    ((ISwitch)toggle).IsOn = !toggle.IsToggled;
                     break;
                 case ("tap" or "toggle", CheckBox check):
-                    check.IsChecked = !check.IsChecked;
+                    ((ICheckBox)check).IsChecked = !check.IsChecked;
                     break;
                 case ("tap", (ListView list, int row, Cell cell)):
                     list.NotifyRowTapped(row, cell);
