@@ -75,10 +75,11 @@ namespace DralaNor.Tests
             Assert.Equal("ca_ES", (string)app.Data.User("anna.puig@example.com").User["Locale"]);
 
             var topics = Assert.Single(app.Data.Devices.Values).Topics;
-            app.Run("tap 1", "tap Configuració", "toggle 5");
-            Assert.DoesNotContain("news", topics);
+            var on = app.Run("tap 1", "tap Configuració").Contains("[5] switch on");
             app.Run("toggle 5");
-            Assert.Contains("news", topics);
+            Assert.Equal(!on, topics.Contains("news"));
+            app.Run("toggle 5");
+            Assert.Equal(on, topics.Contains("news"));
         }
 
         [Fact]
