@@ -80,13 +80,15 @@ namespace DralaNor.ViewModels.MySpace
                 UserDialogs.Instance.ShowLoading(Translations.Translations.ChangingPassword);
                 ChangePasswordRequest request = new ChangePasswordRequest { New = this.newPassword1, Old = this.currentPassword };
                 DefaultResponse response = await restAPIClient.ChangePassword(request);
-                // Local storage is updated only when the server accepts the change. The success
-                // page is pushed either way.
-                if (response.Valid) {
+                // Local storage is updated and the success page pushed only when the server accepts
+                // the change; a refusal shows the wrong-password popup.
+                this.invalidPWD = response?.Valid != true;
+                if (!this.invalidPWD) {
                     secureStorage.SetValue("password", ELNELORCrypto.Encrypt(this.newPassword1, SymmetricKeyCrypto), false);
                 }
                 UserDialogs.Instance.HideLoading();
-                await Application.Current.MainPage.Navigation.PushAsync(new Views.MySpace.SuccessChangePasswordPage());
+                if (!this.invalidPWD)
+                    await Application.Current.MainPage.Navigation.PushAsync(new Views.MySpace.SuccessChangePasswordPage());
             }
             // Raised on every path, so a mismatch sets invalidPWD and a later pass can clear it.
             this.OnPropertyChanged("invalidPWD");
