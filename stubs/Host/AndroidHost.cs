@@ -50,8 +50,10 @@ namespace DralaNor.Host
 
         public static AndroidHost Start(string dataDir)
         {
-            // A new start in the same process (the tests) is a new process for the app.
+            // A new start in the same process (the tests) is a new process for the app, on a new
+            // phone: no finger enrolled.
             last?.Shutdown();
+            CrossFingerprint.Enrolled = false;
             var host = last = new AndroidHost(dataDir);
             host.Launch();
             return host;
@@ -199,6 +201,7 @@ namespace DralaNor.Host
             ClearEvents(CrossFirebaseCloudMessaging.Current);
             typeof(UserDialogs).GetProperty(nameof(UserDialogs.LoadingTitle)).SetValue(null, null);
             typeof(Snackbar).GetProperty(nameof(Snackbar.Current)).SetValue(null, null);
+            typeof(CrossFingerprint).GetField("pending", Any).SetValue(null, null);
         }
 
         static void ClearEvents(object source)
