@@ -16,6 +16,8 @@ namespace DralaNor.Tests
             Assert.Contains("news", device.Topics);
             Assert.Contains("events", device.Topics);
             Assert.NotNull(DependencyService.Get<HospitalPersistentDataStore>().GetELNELOR_Hospital());
+            Assert.NotNull(DependencyService.Get<LegalNoticePersistentDataStore>().GetLegalNotice());
+            Assert.NotEmpty(DependencyService.Get<PromotionPersistentDataStore>().GetPromotions());
         }
 
         [Fact]
