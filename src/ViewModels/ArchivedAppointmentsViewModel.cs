@@ -123,14 +123,14 @@ public class ArchivedAppointmentsViewModel : BaseViewModel
 	}
 
 	/// <summary>
-	/// Matches on specialty, doctor or date text, with only the item side lowercased, so the search
-	/// text must already be lowercase. A null search text makes Contains throw.
+	/// Matches on specialty, doctor or date text, both sides lowercased. A null search text makes
+	/// Contains throw.
 	/// </summary>
 	public void ExecuteFilter()
 	{
 		// A new collection is assigned rather than cleared, so the full list in Appointments stays
 		// unchanged for the next search.
-		AppointmentsObs = new ObservableCollection<Appointment>(Appointments.FindAll((Appointment x) => (!string.IsNullOrEmpty(x.Gap.SpecialtyName) && x.Gap.SpecialtyName.ToLower().Contains(searchArchivedAppointments)) || (!string.IsNullOrEmpty(x.Gap.DoctorName) && x.Gap.DoctorName.ToLower().Contains(searchArchivedAppointments)) || (!string.IsNullOrEmpty(x.Gap.DateString) && x.Gap.DateString.ToLower().Contains(searchArchivedAppointments))));
+		AppointmentsObs = new ObservableCollection<Appointment>(Appointments.FindAll((Appointment x) => (!string.IsNullOrEmpty(x.Gap.SpecialtyName) && x.Gap.SpecialtyName.ToLower().Contains(searchArchivedAppointments.ToLower())) || (!string.IsNullOrEmpty(x.Gap.DoctorName) && x.Gap.DoctorName.ToLower().Contains(searchArchivedAppointments.ToLower())) || (!string.IsNullOrEmpty(x.Gap.DateString) && x.Gap.DateString.ToLower().Contains(searchArchivedAppointments.ToLower()))));
 		OnPropertyChanged("AppointmentsObs");
 	}
 

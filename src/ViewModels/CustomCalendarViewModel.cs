@@ -152,9 +152,9 @@ namespace DralaNor.ViewModels
         public async void ChangeDateSelection(DateTime dateTime)
         {
 
-            // The condition depends only on whether the picked date is today. The selection is
-            // skipped only when it is today and some day exists in the calendar view.
-            if (Calendar.Days.FirstOrDefault(x => DateTime.Now.Date == dateTime.Date) == null)
+            // Today is skipped while it keeps its today flag, i.e. when it is not a bookable day
+            // (formatCalendar clears the flag on a bookable today).
+            if (Calendar.Days.FirstOrDefault(x => x.IsToday && x.DateTime.Date == dateTime.Date) == null)
             {
                 // The calendar holds a single selected date. The old selection is cleared before
                 // the new one is added.

@@ -69,6 +69,12 @@ namespace DralaNor.Host
                 App.Handler = new HostHandler<IApplication>(context);
                 Window = (Window)((IApplication)App).CreateWindow(new ActivationState(context));
                 Window.Handler = new HostHandler<IWindow>(context);
+                // The platform scrolls at once when asked and reports the scroll finished.
+                Window.DescendantAdded += (_, e) =>
+                {
+                    if (e.Element is IScrollViewController scroll)
+                        scroll.ScrollToRequested += (_, r) => { scroll.SetScrolledPosition(r.ScrollX, r.ScrollY); scroll.SendScrollFinished(); };
+                };
                 // Android runs animations on the main thread, frame by frame.
                 ticker = MauiApp.Services.GetRequiredService<IAnimationManager>().Ticker;
                 var frame = ticker.Fire;

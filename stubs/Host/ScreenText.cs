@@ -143,6 +143,12 @@ namespace DralaNor.Host
                     if (!summarised && !string.IsNullOrWhiteSpace(LabelText(label)))
                         text.AppendLine($"{indent}{Quote(LabelText(label))}");
                     return;
+                case XCalendar.Maui.Views.DayView day:
+                    // A calendar day as its style shows it: bookable (marked), greyed (unmarked), selected or today.
+                    var state = day.Style == null ? "" : day.Style == day.SelectedStyle ? " (selected)" : day.Style == day.CurrentMonthStyle ? " (marked)"
+                        : day.Style == day.TodayStyle ? " (today)" : day.Style == day.InvalidStyle ? " (unmarked)" : "";
+                    Touchable(text, indent, $"day {Quote(day.Text)}{state}{enabled}", day);
+                    return;
                 case Button button:
                     Touchable(text, indent, $"button {Quote(button.Text)}{enabled}", button);
                     return;
@@ -280,7 +286,8 @@ namespace DralaNor.Host
                         items.SelectedItems = items.SelectedItems.Contains(item) ? items.SelectedItems.Where(i => i != item).ToList() : items.SelectedItems.Append(item).ToList();
                     break;
                 case ("tap", View view) when Tappable(view):
-                    foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>())
+                    // A copy: a tap handler may clear the page's recognizers.
+                    foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
                         typeof(TapGestureRecognizer).GetMethod("SendTapped", Any).Invoke(tap, new object[] { view, null });
                     break;
                 case ("tap", InputView or Picker or DatePicker):

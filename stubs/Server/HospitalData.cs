@@ -265,7 +265,8 @@ public class HospitalData
     public Appt Fresh(Appt a)
     {
         if (a.Ticket == null) a.ButtonState = a.Gap.Date.Date == DateTime.Today ? "ENABLED" : "NO";
-        a.Updatable = a.Gap.Date > DateTime.Now && a.Ticket == null;
+        // A visit that took place can be booked again (reused) from the past appointments.
+        a.Updatable = (a.Gap.Date > DateTime.Now || a.State == "ATTENDED") && a.Ticket == null;
         return a;
     }
 

@@ -88,7 +88,8 @@ namespace DralaNor.Views.MySpace
 			{
 				// Google Maps receives the coordinates joined by "+", while Apple Maps gets them
 				// comma-separated together with the hospital name as the query.
-				await Launcher.OpenAsync("http://maps.google.com/maps?&z=10&q=" + latitud + "+" + longitud + "&ll=" + latitud + "+" + longitud );
+				var ll = latitud.ToString(System.Globalization.CultureInfo.InvariantCulture) + "+" + longitud.ToString(System.Globalization.CultureInfo.InvariantCulture);
+				await Launcher.OpenAsync("http://maps.google.com/maps?&z=10&q=" + ll + "&ll=" + ll);
 			}
 		}
 		private void showPopUp()
