@@ -181,7 +181,7 @@ namespace DralaNor.Tests
 
             var screen = app.Run("tap Confirmació de la cita");
             Assert.Contains("=== ImmediateAppointmentsPage", screen);
-            screen = app.Run("tap " + No(screen, @"button ""CONFIRMAR LA CITA""|button ""Confirmar la cita"""));
+            screen = app.Run("tap " + No(screen, @"button ""Confirmar la cita"""));
 
             Assert.Equal("CONFIRMED", a4.State);
             Assert.NotNull(a4.Ticket);
