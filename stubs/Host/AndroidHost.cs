@@ -3,6 +3,7 @@
 // MauiProgram.CreateMauiApp() as MainApplication does, gives the App its window and sends it the
 // lifecycle Android sends (start, sleep, resume). The user's taps and typing arrive as commands and
 // the screen is shown as text (ScreenText.cs). Used by Program.cs and in-process by the tests.
+using System.Globalization;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Acr.UserDialogs;
@@ -12,6 +13,8 @@ using Microsoft.Maui;
 using Microsoft.Maui.Animations;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Internals;
+using Microsoft.Maui.Devices;
+using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Dispatching;
 using Microsoft.Maui.Handlers;
 using Microsoft.Maui.Hosting;
@@ -83,11 +86,15 @@ namespace DralaNor.Host
                     typeof(Page).Assembly.GetType("Microsoft.Maui.Controls.Platform.IAlertManagerSubscription"), typeof(DialogRequests));
                 requests.Dialogs = dialogs;
                 var alertManager = typeof(Window).GetProperty("AlertManager", Any).GetValue(Window);
-                // A page the phone shows has a platform view: then it can show alerts, and the
-                // window's alert manager (unsubscribed at each page change) subscribes again.
+                // A page the phone shows has a platform view laid out on the screen: then it can
+                // show alerts, and the window's alert manager (unsubscribed at each page change)
+                // subscribes again.
+                var display = DeviceDisplay.MainDisplayInfo;
                 App.PageAppearing += (_, page) =>
                 {
                     page.IsPlatformEnabled = true;
+                    ((IView)page).Measure(display.Width / display.Density, display.Height / display.Density);
+                    ((IView)page).Arrange(new Rect(0, 0, display.Width / display.Density, display.Height / display.Density));
                     alertManager.GetType().GetField("_subscription", Any).SetValue(alertManager, requests);
                 };
 
@@ -180,9 +187,12 @@ namespace DralaNor.Host
             dialogs.Clear();
         }
 
-        // A new process: nothing registered, subscribed or shown by an earlier App is left.
+        // A new process: nothing registered, subscribed or shown by an earlier App is left, and
+        // the culture is the phone's locale (Catalan).
         static void NewProcess()
         {
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo("ca-ES");
+            CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = CultureInfo.DefaultThreadCurrentCulture;
             foreach (var name in new[] { "DependencyImplementations", "DependencyTypes" })
             {
                 var registry = typeof(DependencyService).GetField(name, Any).GetValue(null);

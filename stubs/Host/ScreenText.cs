@@ -253,7 +253,7 @@ namespace DralaNor.Host
             if (index < 0)
                 index = touchable.FindIndex(t => t.Text.Contains(key.Trim('"'), StringComparison.OrdinalIgnoreCase));
             if (index < 0 || index >= touchable.Count)
-                return $"nothing to {verb} at {which}";
+                return $"nothing to {verb} at {key}";
             var target = touchable[index].Target;
             if (target is VisualElement { IsEnabled: false })
                 return $"{touchable[index].Text}: disabled";
@@ -270,11 +270,12 @@ namespace DralaNor.Host
                     button.Clicked();
                     button.Released();
                     break;
+                // Set as the platform view reports a touch, so a OneWay binding on it keeps working.
                 case ("tap" or "toggle", Switch toggle):
-                    toggle.IsToggled = !toggle.IsToggled;
+                    ((ISwitch)toggle).IsOn = !toggle.IsToggled;
                     break;
                 case ("tap" or "toggle", CheckBox check):
-                    check.IsChecked = !check.IsChecked;
+                    ((ICheckBox)check).IsChecked = !check.IsChecked;
                     break;
                 case ("tap", (ListView list, int row, Cell cell)):
                     list.NotifyRowTapped(row, cell);
