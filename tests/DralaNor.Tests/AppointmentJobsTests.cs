@@ -66,7 +66,9 @@ namespace DralaNor.Tests
 
             screen = app.Run("tap " + No(screen, @"button ""Confirmar la cita"""), "tap Iniciar sessió");
             Assert.Equal(before, app.Data.Appointments.Count);
-            app.Run("type 3 anna.puig@example.com", "tap Continuar", "type 4 Anna-2026", "tap Entrar", "type 1 1234", "type 2 1234", "tap Registrar", "tap 1");
+            screen = app.Run("type 3 anna.puig@example.com", "tap Continuar", "type 4 Anna-2026", "tap Entrar", "type 1 1234", "type 2 1234", "tap Registrar", "tap 1");
+            Assert.Contains("! alert \"Cita desada correctament\"", screen);
+            app.Run("answer yes");
 
             var booked = app.Data.Appointments.Last();
             Assert.Equal(before + 1, app.Data.Appointments.Count);
