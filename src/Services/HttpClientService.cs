@@ -18,13 +18,13 @@ namespace DralaNor.Services
     public class HTTPClientService
     {
         /// <summary>
-        /// Keys of the stored session, removed when the session closes.
-        /// </summary>
-        /// <summary>
         /// Key of the stored password's encryption (sign-in and password change).
         /// </summary>
         internal const string SymmetricKeyCrypto = "REPLACE_WITH_KEY";
 
+        /// <summary>
+        /// Keys of the stored session, removed when the session closes.
+        /// </summary>
         private static readonly string[] SessionKeys = { "pin", "jwt", "main_patient", "active_patient", "active_patient_can_choose_menu", "active_patient_can_enter_waiting_room", "active_patient_can_confirm_appointments", "locked", "uid", "HisId", "MustChangePassword", "AccessLevel" };
 
         /// <summary>
