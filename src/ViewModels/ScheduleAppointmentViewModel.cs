@@ -954,14 +954,14 @@ public class ScheduleAppointmentViewModel : BaseViewModel, IAlertByVM, IConfirmB
         var desiredServiceCode = appointmentToEdit?.Gap?.ServiceCode ?? service?.Code;
         var desiredTeamCode = appointmentToEdit?.Gap?.TeamCode ?? team?.Code;
 
-        Services.Clear();
-        Teams.Clear();
-
         // --- Por si se han podido crear nuevos items, recargar ---
         Task<ProfessionalsResponse> profTask = getProfessionals(currentPatient != null);
         Task<SpecialtiesResponse> specsTask = getSpecialties(currentPatient != null);
         Task<ServicesResponse> servsTask = getServices(currentPatient != null);
         Task<TeamsResponse> teamsTask = getTeams();
+
+        Services.Clear();
+        Teams.Clear();
 
         // The four catalogue requests run in parallel. Each one is filtered by the selections
         // current at the moment it is built.
@@ -1202,6 +1202,9 @@ public class ScheduleAppointmentViewModel : BaseViewModel, IAlertByVM, IConfirmB
                 // Si el dia de la cita no esta entre los dias disponibles, se añade para que se pueda ver
                 if (appointment.Gap.Date.Year > 1 && !Days.Contains(appointment.Gap.Date.Date))
                     Days.Add(appointment.Gap.Date.Date);
+
+                // El calendario muestra el mes cargado
+                calendarVM.Calendar.NavigatedDate = initialDate;
 
                 if (appointment.Gap.Date.Year > 1)
                     calendarVM.ChangeDateSelection(appointment.Gap.Date.Date);

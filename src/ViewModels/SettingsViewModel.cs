@@ -33,6 +33,8 @@ namespace DralaNor.ViewModels
             get => DependencyService.Get<GroupSubscriptionsClientService>().IsSubscribed("news");
             set
             {
+                if (value == newsSubscribed)
+                    return;
                 if (value)
                     DependencyService.Get<GroupSubscriptionsClientService>().SubscribeTo("news");
                 else

@@ -92,13 +92,18 @@ namespace DralaNor.Host
                 // show alerts, and the window's alert manager (unsubscribed at each page change)
                 // subscribes again.
                 var display = DeviceDisplay.MainDisplayInfo;
-                App.PageAppearing += (_, page) =>
+                void Shown(Page page)
                 {
                     page.IsPlatformEnabled = true;
                     ((IView)page).Measure(display.Width / display.Density, display.Height / display.Density);
                     ((IView)page).Arrange(new Rect(0, 0, display.Width / display.Density, display.Height / display.Density));
                     alertManager.GetType().GetField("_subscription", Any).SetValue(alertManager, requests);
-                };
+                }
+                App.PageAppearing += (_, page) => Shown(page);
+                // The window's first page (and the page it holds) appeared before the hook.
+                Shown(Window.Page);
+                if (Window.Page is NavigationPage first)
+                    Shown(first.CurrentPage);
 
                 IWindow window = Window;
                 window.Created();
@@ -186,14 +191,19 @@ namespace DralaNor.Host
         void Shutdown()
         {
             dispatcher.Invoke(() => ((IWindow)Window).Destroying());
-            dialogs.Clear();
+            // What the closing app still does ends with its process: its dialogs are dismissed,
+            // so nothing of it is left to show over the next app.
+            for (Settle(); dialogs.Count > 0; Settle())
+                dispatcher.Invoke(() => Answer("no"));
         }
 
         // A new process: nothing registered, subscribed or shown by an earlier App is left, and
-        // the culture is the phone's locale (Catalan).
+        // the culture and time zone are the phone's (Catalan, Europe/Madrid).
         static void NewProcess()
         {
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo("ca-ES");
+            Environment.SetEnvironmentVariable("TZ", "Europe/Madrid");
+            TimeZoneInfo.ClearCachedData();
             foreach (var name in new[] { "DependencyImplementations", "DependencyTypes" })
             {
                 var registry = typeof(DependencyService).GetField(name, Any).GetValue(null);

@@ -42,7 +42,8 @@ namespace DralaNor.Host
             var page = CurrentPage(Window.Navigation.ModalStack.LastOrDefault() ?? Window.Page);
             var stack = string.Join(" > ", Window.Page is NavigationPage nav ? nav.Navigation.NavigationStack.Select(p => p.GetType().Name) : new[] { Window.Page?.GetType().Name });
             text.AppendLine($"=== {page?.GetType().Name} \"{page?.Title}\"{(Window.Navigation.ModalStack.Count > 0 ? " (modal)" : "")}   [{stack}]");
-            foreach (var item in page.ToolbarItems)
+            // The toolbar is on the navigation bar: a page that hides it shows none.
+            foreach (var item in NavigationPage.GetHasNavigationBar(page) ? page.ToolbarItems : new List<ToolbarItem>())
                 Touchable(text, "", "toolbar " + (item.Text is { Length: > 0 } ? Quote(item.Text) : "[" + ImageName(item.IconImageSource) + "]"), item);
             if (NavigationPage.GetTitleView(page) is View titleView)
                 Walk(text, titleView, "", false);

@@ -275,7 +275,7 @@ public class HospitalData
         if (a == null || !Writable(u, a.HisId)) return "Cita no trobada.";
         if (a.Gap.Date.Date != DateTime.Today || a.Ticket != null) return "Només es pot confirmar l'arribada el dia de la cita, una vegada.";
         var e = Schedule.Find(x => a.Gap.UUID.StartsWith(x.Id + "-"));
-        a.Ticket = new JsonObject { ["Office"] = e.Office, ["Floor"] = e.Floor, ["Block"] = e.Block, ["Time"] = DateTime.Now.ToString("HH:mm"), ["Message"] = "Espereu a la sala fins que us cridin per la pantalla." };
+        a.Ticket = new JsonObject { ["Office"] = e.Office, ["Floor"] = e.Floor, ["Block"] = e.Block, ["Time"] = a.Gap.Date.ToString("HH:mm"), ["Message"] = "Espereu a la sala fins que us cridin per la pantalla." };
         a.ButtonState = "NO";
         a.ConfirmationState = "OK";
         a.ConfirmationText = "Heu confirmat la vostra arribada.";

@@ -20,6 +20,7 @@ namespace DralaNor.Tests
             var screen = app.SignIn();
 
             Assert.Contains("Anna Puig Soler", screen);
+            Assert.Contains("[1] toolbar [sidebar_menu_icon]", screen);
             Assert.Equal("U1", app.Data.Tokens[Stored(app, "jwt")].Uid);
             Assert.Equal("U1", Stored(app, "uid"));
             Assert.Contains("Anna Puig Soler", Stored(app, "main_patient"));
@@ -35,15 +36,15 @@ namespace DralaNor.Tests
         {
             using var app = new AppSession();
 
-            var screen = app.Run("tap Ja estic registrat", "type 3 nobody@example.com", "tap Continuar");
+            var screen = app.Run("tap Ja estic registrat", "type 1 nobody@example.com", "tap Continuar");
             Assert.Contains("=== EmailNotFoundPage", screen);
 
-            screen = app.Run("back", "type 3 anna.puig@example.com", "tap Continuar", "type 4 Wrong-1", "tap Entrar");
+            screen = app.Run("back", "type 1 anna.puig@example.com", "tap Continuar", "type 2 Wrong-1", "tap Entrar");
             Assert.Contains("! alert \"\": \"Usuari o contrasenya incorrectes.\"", screen);
             Assert.Empty(app.Data.Tokens);
             Assert.Null(Stored(app, "jwt"));
 
-            screen = app.Run("answer yes", "type 4 Anna-2026", "tap Entrar", "type 1 1234", "type 2 4321", "tap Registrar");
+            screen = app.Run("answer yes", "type 2 Anna-2026", "tap Entrar", "type 1 1234", "type 2 4321", "tap Registrar");
             Assert.Contains("=== SetupPINPage", screen);
             Assert.Contains("Els PIN no coincideixen.", screen);
             Assert.Null(Stored(app, "pin"));
@@ -110,11 +111,11 @@ namespace DralaNor.Tests
             using var app = new AppSession();
             app.SignIn();
 
-            var screen = app.Run("restart", "type 3 9999", "tap OK");
+            var screen = app.Run("restart", "type 1 9999", "tap OK");
             Assert.Contains("PIN incorrecte", screen);
             Assert.DoesNotContain("Anna Puig Soler", screen);
 
-            screen = app.Run("tap Tornar enrere", "type 3 1234", "tap OK");
+            screen = app.Run("tap Tornar enrere", "type 1 1234", "tap OK");
             Assert.Contains("Anna Puig Soler", screen);
 
             screen = app.Run("restart", "tap Has oblidat el PIN?", "tap Nou PIN");
@@ -148,19 +149,6 @@ namespace DralaNor.Tests
         }
 
         [Fact]
-        public void J6_SideMenuAsksForThePinWhileLockedOnly()
-        {
-            using var app = new AppSession();
-            app.SignIn();
-
-            var screen = app.Run("restart", "tap 1", "tap Les meves dades");
-            Assert.Contains("=== LockScreenPage", screen);
-
-            screen = app.Run("type 1 1234", "tap OK", "tap 1", "tap Configuració");
-            Assert.Contains("=== SettingsPage", screen);
-        }
-
-        [Fact]
         public void J7_ChangePinAndTheNewOneUnlocks()
         {
             using var app = new AppSession();
@@ -173,7 +161,7 @@ namespace DralaNor.Tests
             app.Run("tap D'acord", "type 1 5678", "type 2 5678", "tap Desar");
             Assert.Equal("5678", Stored(app, "pin"));
 
-            screen = app.Run("restart", "type 3 5678", "tap OK");
+            screen = app.Run("restart", "type 1 5678", "tap OK");
             Assert.Contains("Anna Puig Soler", screen);
         }
 

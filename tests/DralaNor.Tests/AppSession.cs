@@ -41,7 +41,7 @@ namespace DralaNor.Tests
         /// <summary>Signs in from the log-in page and sets up the PIN; returns the dashboard.</summary>
         public string SignIn(string email = "anna.puig@example.com", string password = "Anna-2026", string pin = "1234")
         {
-            return Run("tap Ja estic registrat", "type 3 " + email, "tap Continuar", "type 4 " + password, "tap Entrar",
+            return Run("tap Ja estic registrat", "type 1 " + email, "tap Continuar", "type 2 " + password, "tap Entrar",
                 "type 1 " + pin, "type 2 " + pin, "tap Registrar", "tap 1");
         }
 

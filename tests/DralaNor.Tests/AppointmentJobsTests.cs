@@ -9,14 +9,23 @@ namespace DralaNor.Tests
         static string No(string screen, string pattern) =>
             Regex.Matches(screen, @"\[(\d+)\] " + pattern).Last().Groups[1].Value;
 
+        // Taps the last marked day of the calendar's month, or of the next month when none is left.
+        static string TapMarkedDay(AppSession app, string screen)
+        {
+            if (!screen.Contains("(marked)"))
+                screen = app.Run("tap >");
+            return app.Run("tap " + No(screen, @"day ""\d+"" \(marked\)"));
+        }
+
         // From the dashboard: a Mútua (Mútua del Vallès) knee-team visit with Dra. Núria Roca Pons,
-        // on the first marked day, at its first free time; returns the screen with the confirm overlay.
+        // on the last marked day, at its first free time; returns the screen with the confirm overlay.
         static string FillBooking(AppSession app)
         {
             var screen = app.Run("tap Demanar cita", "tap Nova cita", "pick 2 Mútua", "pick 6 Traumatologia");
             Assert.Contains("( | Unitat de genoll | Unitat d'espatlla)", screen);
             screen = app.Run("pick 8 Unitat de genoll", "pick 10 Núria Roca Pons");
-            screen = app.Run("tap " + No(screen, @"day ""\d+"" \(marked\)"));
+            Assert.Contains("( | Núria Roca Pons)", screen);
+            screen = TapMarkedDay(app, screen);
             screen = app.Run($"pick {No(screen, "picker")} a les");
             return app.Run("tap " + No(screen, @"button ""Confirmar la cita"""));
         }
@@ -28,12 +37,13 @@ namespace DralaNor.Tests
             app.SignIn();
             var before = app.Data.Appointments.Count;
 
-            var screen = FillBooking(app);
-            Assert.Contains("Ja gairebé tens la cita demanada", screen);
-            screen = app.Run("tap " + No(screen, @"button ""Confirmar la cita"""));
+            var confirm = FillBooking(app);
+            Assert.Contains("Ja gairebé tens la cita demanada", confirm);
+            var screen = app.Run("tap " + No(confirm, @"button ""Confirmar la cita"""));
 
             Assert.Contains("=== SuccessfulAppointmentScheduledPage", screen);
             var booked = app.Data.Appointments.Last();
+            Assert.Contains($"a les {booked.Gap.Date:HH:mm}", confirm);
             Assert.Equal(before + 1, app.Data.Appointments.Count);
             Assert.Equal(("P1", "D3", "TG", "MV"), (booked.HisId, booked.Gap.DoctorCode, booked.Gap.TeamCode, booked.InsuranceCode));
             Assert.False(app.Data.IsFree(booked.Gap.UUID, "another phone"));
@@ -59,14 +69,15 @@ namespace DralaNor.Tests
         {
             using var app = new AppSession();
             var screen = app.Run("tap Demanar cita sense registrar-se", "pick 2 Privada", "pick 4 Dermatologia", "pick 6 Marc Serra Puig", "pick 8 Primera visita");
-            screen = app.Run("tap " + No(screen, @"day ""\d+"" \(marked\)"));
+            Assert.Contains("! alert \"Data no disponible\"", app.Run("tap " + No(screen, @"day ""\d+"" \(unmarked\)")));
+            screen = TapMarkedDay(app, app.Run("answer yes"));
             screen = app.Run($"pick {No(screen, "picker")} a les");
             screen = app.Run("tap " + No(screen, @"button ""Confirmar la cita"""));
             var before = app.Data.Appointments.Count;
 
             screen = app.Run("tap " + No(screen, @"button ""Confirmar la cita"""), "tap Iniciar sessió");
             Assert.Equal(before, app.Data.Appointments.Count);
-            screen = app.Run("type 3 anna.puig@example.com", "tap Continuar", "type 4 Anna-2026", "tap Entrar", "type 1 1234", "type 2 1234", "tap Registrar", "tap 1");
+            screen = app.Run("type 1 anna.puig@example.com", "tap Continuar", "type 2 Anna-2026", "tap Entrar", "type 1 1234", "type 2 1234", "tap Registrar", "tap 1");
             Assert.Contains("! alert \"Cita desada correctament\"", screen);
             app.Run("answer yes");
 
@@ -107,9 +118,9 @@ namespace DralaNor.Tests
             var old = a3.Gap.UUID;
 
             var screen = app.Run("tap Cites");
-            screen = app.Run($"tap {int.Parse(No(screen, @"item ""Traumatologia[^\n]*Porteu")) + 4}");
-            var hour = No(screen, "picker");
-            screen = app.Run($"pick {hour} {Regex.Match(screen, @"\(a les \d\d:\d\d \| (a les \d\d:\d\d)").Groups[1].Value}", "back");
+            var modify = $"tap {int.Parse(No(screen, @"item ""Traumatologia[^\n]*Porteu")) + 4}";
+            screen = TapMarkedDay(app, app.Run(modify, "tap >"));
+            screen = app.Run($"pick {No(screen, "picker")} a les", "back");
             Assert.Contains("Si tornes enrere, perdràs els canvis. N'estàs segur?", screen);
             Assert.Equal(old, a3.Gap.UUID);
 
@@ -119,6 +130,8 @@ namespace DralaNor.Tests
             Assert.Contains("=== SuccessfulAppointmentScheduledPage", screen);
             Assert.NotEqual(old, a3.Gap.UUID);
             Assert.True(app.Data.IsFree(old, "another phone"));
+            // Reopened, the calendar shows the appointment's later month, its day selected.
+            Assert.Contains($"day \"{a3.Gap.Date.Day}\" (selected)", app.Run("tap 1", "tap Cites", modify));
         }
 
         [Fact]
@@ -146,7 +159,7 @@ namespace DralaNor.Tests
             var screen = app.Run("tap 1", "tap Cites anteriors");
             screen = app.Run("tap Vols una nova cita?", "tap Nova cita");
             Assert.Contains("\"Cardiologia\" of", screen);
-            screen = app.Run("tap " + No(screen, @"day ""\d+"" \(marked\)"));
+            screen = TapMarkedDay(app, screen);
             screen = app.Run($"pick {No(screen, "picker")} a les");
             screen = app.Run("tap " + No(screen, @"button ""Confirmar la cita"""));
             app.Run("tap " + No(screen, @"button ""Confirmar la cita"""));
@@ -188,6 +201,7 @@ namespace DralaNor.Tests
             Assert.Equal("CONFIRMED", a4.State);
             Assert.NotNull(a4.Ticket);
             Assert.Contains("Consulta 12", screen);
+            Assert.Contains($"Hora de la cita: {a4.Gap.Date:HH:mm}", screen);
         }
     }
 }

@@ -76,10 +76,13 @@ namespace DralaNor.Tests
 
             var topics = Assert.Single(app.Data.Devices.Values).Topics;
             var on = app.Run("tap 1", "tap Configuració").Contains("[5] switch on");
-            app.Run("toggle 5");
-            Assert.Equal(!on, topics.Contains("news"));
-            app.Run("toggle 5");
-            Assert.Equal(on, topics.Contains("news"));
+            // Opened again, the page shows what was switched and changes nothing by itself.
+            foreach (var state in new[] { !on, on })
+            {
+                app.Run("toggle 5");
+                Assert.Contains($"[5] switch {(state ? "on" : "off")}", app.Run("back", "tap 1", "tap Configuració"));
+                Assert.Equal(state, topics.Contains("news"));
+            }
         }
 
         [Fact]
@@ -129,7 +132,7 @@ namespace DralaNor.Tests
             Assert.NotEqual(token, renewed);
             Assert.Contains(renewed, app.Data.Tokens.Keys);
 
-            app.Run("type 3 1234", "tap OK", "sleep", "resume");
+            app.Run("type 1 1234", "tap OK", "sleep", "resume");
             Assert.NotEqual(renewed, storage.GetValue("jwt"));
 
             app.Data.Tokens.Clear();

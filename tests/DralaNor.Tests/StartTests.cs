@@ -31,6 +31,7 @@ namespace DralaNor.Tests
             Assert.Contains("=== MySpacePage", screen);
             Assert.Contains("\"PIN\"", screen);
             Assert.Contains("Has oblidat el PIN?", screen);
+            Assert.DoesNotContain("toolbar", screen);
         }
     }
 }
