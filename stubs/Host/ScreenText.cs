@@ -43,8 +43,9 @@ namespace DralaNor.Host
             var stack = string.Join(" > ", Window.Page is NavigationPage nav ? nav.Navigation.NavigationStack.Select(p => p.GetType().Name) : new[] { Window.Page?.GetType().Name });
             text.AppendLine($"=== {page?.GetType().Name} \"{page?.Title}\"{(Window.Navigation.ModalStack.Count > 0 ? " (modal)" : "")}   [{stack}]");
             // The toolbar is on the navigation bar: a page that hides it shows none.
-            foreach (var item in NavigationPage.GetHasNavigationBar(page) ? page.ToolbarItems : new List<ToolbarItem>())
-                Touchable(text, "", "toolbar " + (item.Text is { Length: > 0 } ? Quote(item.Text) : "[" + ImageName(item.IconImageSource) + "]"), item);
+            if (NavigationPage.GetHasNavigationBar(page))
+                foreach (var item in page.ToolbarItems)
+                    Touchable(text, "", "toolbar " + (item.Text is { Length: > 0 } ? Quote(item.Text) : "[" + ImageName(item.IconImageSource) + "]"), item);
             if (NavigationPage.GetTitleView(page) is View titleView)
                 Walk(text, titleView, "", false);
             Walk(text, page, "", false);
