@@ -196,7 +196,7 @@ namespace DralaNor.Models
             set
             {
                 _imageView = value;
-                OnPropertyChanged("Image");
+                OnPropertyChanged(nameof(ImageView));
             }
         }
     }

@@ -97,7 +97,19 @@ namespace DralaNor.Services
                 AllowAutoRedirect = false
             });
 
-            var stream = await handler.GetStreamAsync(APIUrl() + "/appointment/justification/" + uuid + "/" + proofUUID);
+            System.IO.Stream stream;
+            try
+            {
+                stream = await handler.GetStreamAsync(APIUrl() + "/appointment/justification/" + uuid + "/" + proofUUID);
+            }
+            catch (Exception)
+            {
+                // No network, a time-out or an error status: the file cannot be had.
+                Acr.UserDialogs.UserDialogs.Instance.HideLoading();
+                Acr.UserDialogs.UserDialogs.Instance.Alert(Translations.Translations.DocumentError);
+                return;
+            }
+            using (stream)
             using (var memoryStream = new System.IO.MemoryStream())
             {
                 await stream.CopyToAsync(memoryStream);

@@ -53,7 +53,7 @@ namespace DralaNor.Services
 
         public ELNELOR_Hospital GetELNELOR_Hospital()
         {
-            return Hospital;
+            return Hospital ??= LoadLocalData();
         }
 
     }

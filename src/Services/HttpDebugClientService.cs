@@ -121,8 +121,8 @@ namespace DralaNor.Services
         /// <returns>Server response</returns>
         public async Task<string> PutContentToURL(string url, string jsonString)
         {
-            // Unlike GET and POST, PUT never alerts: any failure, status or exception, returns an
-            // empty string.
+            // Unlike GET and POST, PUT never alerts: any failure, status or exception, returns
+            // null.
             using (HttpClient httpClient = CHttpDebugClient())
             {
                 try
@@ -145,7 +145,7 @@ namespace DralaNor.Services
                 catch (Exception e)
                 {
                 }
-                return "";
+                return null;
             }
         }
 

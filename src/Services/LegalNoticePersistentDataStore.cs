@@ -87,9 +87,8 @@ namespace DralaNor.Services
         /// <returns></returns>
         public LegalNotice GetLegalNotice()
         {
-            // This is null until UpdateLocalDataFromServer succeeds; nothing here calls
-            // LoadLocalData on its own.
-            return LegalNotice;
+            // Before a successful UpdateLocalDataFromServer, the stored or bundled copy is loaded.
+            return LegalNotice ??= LoadLocalData();
         }
     }
 }

@@ -213,8 +213,9 @@ namespace DralaNor.Services
                             //Or not open again if the last AppointmentsPage is an "upcoming appointment page"
                             else
                             {
-                                // Stop here when the upcoming tab is already on top: no navigation
-                                // and no mark-as-read.
+                                // Stop here when the upcoming tab is already on top: no navigation,
+                                // only the mark-as-read.
+                                MarkNotificationAsRead(notification.Id).GetAwaiter();
                                 return;
                             }
                         }
@@ -506,10 +507,6 @@ namespace DralaNor.Services
                 // has a token correctly generated and not NULL.
                 if (notificationsToken != null)
                 {
-                    // The token is saved before the post, so if the post fails the same token will
-                    // not be sent again by this method.
-                    secureStorage.SetValue("notificationsToken", notificationsToken);
-
                     var updateNotificationsTokenRequest = new UpdateNotificationsTokenRequest
                     {
                         Token = notificationsToken
@@ -518,6 +515,11 @@ namespace DralaNor.Services
                     var jsonContent = JsonConvert.SerializeObject(updateNotificationsTokenRequest);
 
                     var response = await PostContentToURL("/notification/device/" + UUID + "/updateNotificationsToken", jsonContent);
+
+                    // The token is saved once the server has it, so a failed post is sent again
+                    // next time.
+                    if (response != null)
+                        secureStorage.SetValue("notificationsToken", notificationsToken);
 
                     // After a token change the topic list is read back from the server and cached
                     // under "subscriptions".

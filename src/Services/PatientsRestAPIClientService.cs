@@ -131,7 +131,7 @@ namespace DralaNor.Services
         {
             // Redirects are not followed, so a 3xx answer falls into the generic error branch
             // instead of being fetched.
-            HttpClient httpClient = new HttpClient(new HttpClientHandler()
+            using HttpClient httpClient = new HttpClient(new HttpClientHandler()
             {
                 AllowAutoRedirect = false
             });
@@ -148,10 +148,19 @@ namespace DralaNor.Services
 
             // The uuid is inserted here without URL encoding, unlike OpenDiagnosticTest, so it
             // must already be path-safe.
-            HttpResponseMessage responseMessage = await httpClient.GetAsync($"{APIUrl()}/patient/{HttpUtility.UrlEncode(deviceId)}/report/{uuid}");
+            HttpResponseMessage responseMessage;
+            try
+            {
+                responseMessage = await httpClient.GetAsync($"{APIUrl()}/patient/{HttpUtility.UrlEncode(deviceId)}/report/{uuid}");
+            }
+            catch (Exception)
+            {
+                // No network or a time-out is told as any other failed request.
+                responseMessage = new HttpResponseMessage(HttpStatusCode.ServiceUnavailable);
+            }
             if (responseMessage.StatusCode == HttpStatusCode.OK)
             {
-                var fileStream = await responseMessage.Content.ReadAsStreamAsync();
+                using var fileStream = await responseMessage.Content.ReadAsStreamAsync();
                 using (var memoryStream = new MemoryStream())
                 {
                     // The body is copied into memory because the PDF opener takes a MemoryStream.
@@ -198,7 +207,7 @@ namespace DralaNor.Services
         /// </summary>
         public async void OpenDiagnosticTest(string deviceId, string uuid)
         {
-            HttpClient httpClient = new HttpClient(new HttpClientHandler()
+            using HttpClient httpClient = new HttpClient(new HttpClientHandler()
             {
                 AllowAutoRedirect = false
             });
@@ -211,10 +220,19 @@ namespace DralaNor.Services
                 httpClient.SetBearerToken(_secureStorage.GetValue("jwt"));
             }
 
-            HttpResponseMessage responseMessage = await httpClient.GetAsync($"{APIUrl()}/patient/{HttpUtility.UrlEncode(deviceId)}/diagnosisTest/{HttpUtility.UrlEncode(uuid)}");
+            HttpResponseMessage responseMessage;
+            try
+            {
+                responseMessage = await httpClient.GetAsync($"{APIUrl()}/patient/{HttpUtility.UrlEncode(deviceId)}/diagnosisTest/{HttpUtility.UrlEncode(uuid)}");
+            }
+            catch (Exception)
+            {
+                // No network or a time-out is told as any other failed request.
+                responseMessage = new HttpResponseMessage(HttpStatusCode.ServiceUnavailable);
+            }
             if (responseMessage.StatusCode == HttpStatusCode.OK)
             {
-                var fileStream = await responseMessage.Content.ReadAsStreamAsync();
+                using var fileStream = await responseMessage.Content.ReadAsStreamAsync();
                 using (var memoryStream = new MemoryStream())
                 {
                     await fileStream.CopyToAsync(memoryStream);

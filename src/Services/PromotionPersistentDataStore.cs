@@ -88,7 +88,7 @@ namespace DralaNor.Services
 
         public List<Promotion> GetPromotions()
         {
-            return Promotions;
+            return Promotions ??= LoadLocalData();
         }
 
     }

@@ -19,7 +19,7 @@ public class AppointmentDocumentsComponent : ContentView
 		BindableProperty.Create(
 		  "Documents"
 		, typeof(List<string>)
-		, typeof(DownloadDocumentButtonComponent)
+		, typeof(AppointmentDocumentsComponent)
 		, null
 		, BindingMode.OneWay
 		, null

@@ -72,12 +72,7 @@ namespace DralaNor.Classes.UI
         /// </summary>
         public static BindableProperty ButtonValueProperty = BindableProperty.Create(nameof(ButtonValue), typeof(object), typeof(DownloadDocumentButtonComponent), propertyChanged: ButtonValueChanged);
 
-        /// <summary>
-        /// Declared as EventHandler, but the change callback casts to
-        /// EventHandler&lt;MultiLineButtonEventArgs&gt;; a plain EventHandler value fails that
-        /// cast.
-        /// </summary>
-        public static BindableProperty OnButtonClickedProperty = BindableProperty.Create(nameof(OnButtonClicked), typeof(EventHandler), typeof(DownloadDocumentButtonComponent), propertyChanged: OnButtonClickedValueChanged);
+        public static BindableProperty OnButtonClickedProperty = BindableProperty.Create(nameof(OnButtonClicked), typeof(EventHandler<MultiLineButtonEventArgs>), typeof(DownloadDocumentButtonComponent), propertyChanged: OnButtonClickedValueChanged);
 
         private object _buttonValue;
 

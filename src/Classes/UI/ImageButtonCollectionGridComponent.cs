@@ -71,6 +71,7 @@ namespace DralaNor.Classes.UI
             x = 0;
             foreach (ImageButtonComponent imb in buttons)
             {
+                groupGrid.Add(imb, x % 2, x / 2);
                 x++;
             }
 

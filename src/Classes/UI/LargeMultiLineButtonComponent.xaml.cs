@@ -314,7 +314,7 @@ public partial class LargeMultiLineButtonComponent : ContentView
 
     public static BindableProperty OnButtonClickedProperty = BindableProperty.Create(
         nameof(OnButtonClicked),
-        typeof(EventHandler),
+        typeof(EventHandler<LargeMultiLineButtonEventArgs>),
         typeof(LargeMultiLineButtonComponent),
         null,
         propertyChanged: OnButtonClickedValueChanged

@@ -127,7 +127,7 @@ public partial class MultiLineButtonComponent : ContentView
         typeof(MultiLineButtonComponent), null, BindingMode.TwoWay, propertyChanged: ButtonValueChanged);
     
     public static BindableProperty OnButtonClickedProperty = BindableProperty.Create("OnButtonClicked", 
-        typeof(EventHandler), 
+        typeof(EventHandler<MultiLineButtonEventArgs>), 
         typeof(MultiLineButtonComponent), null, BindingMode.TwoWay, propertyChanged: OnButtonClickedValueChanged);
 
     #endregion

@@ -105,6 +105,13 @@ namespace DralaNor.Classes.UI
 
             CreateEmptyGrid();
 
+            int x = 0;
+            foreach (SatisfactionLevelButtonComponent button in buttons)
+            {
+                groupGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+                groupGrid.Add(button, x++, 0);
+            }
+
             HighlightSelectedTab();
 
             Content = groupGrid;

@@ -5,32 +5,33 @@ using System.Collections.Generic;
 namespace DralaNor.Classes.UI;
 
     /// <summary>
-    /// Builds one side-menu row per section id and caches it, so each id gets its template built
-    /// only once.
+    /// Builds one side-menu row per section id and selected/restricted state and caches it, so each
+    /// gets its template built only once.
     /// </summary>
     public class SectionDataTemplateSelector : DataTemplateSelector
     {
-        private Dictionary<SectionIdentificator, DataTemplate> Templates { get; }
+        private Dictionary<(SectionIdentificator, bool, bool), DataTemplate> Templates { get; }
 
         public DataTemplate SectionTemplate { get; set; }
 
         public SectionDataTemplateSelector()
         {
-            Templates = new Dictionary<SectionIdentificator, DataTemplate>();
+            Templates = new Dictionary<(SectionIdentificator, bool, bool), DataTemplate>();
             // Retain instances!
         }
 
         protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
         {
             // The item must be a Section; any other type throws an InvalidCastException here.
-            if (Templates.ContainsKey(((Section)item).Id))
+            var key = (((Section)item).Id, ((Section)item).IsSelected, ((Section)item).IsRestricted);
+            if (Templates.ContainsKey(key))
             {
-                return Templates[((Section)item).Id];
+                return Templates[key];
             }
             else
             {
                 // The lambda captures item, so colours and layout come from the first Section seen
-                // for this id, even when a later item with that id differs.
+                // for this id and state.
                 var template = new DataTemplate(() => {
                     
                     // Only an empty string counts as no icon; a null Image counts as having one.
@@ -143,7 +144,7 @@ namespace DralaNor.Classes.UI;
                 });
 
                 // Retain instances!
-                Templates[((Section)item).Id] = template;
+                Templates[key] = template;
 
                 return template;
             }

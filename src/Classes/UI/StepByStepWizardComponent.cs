@@ -128,7 +128,7 @@ namespace DralaNor.Classes.UI;
 			
 			for (int c = 0; c < buttons.Count; c++)
 			{
-			   // These connector lines are never added to the grid, so they do not appear.
+			   // The connector line sits under the step button in the same cell.
 			   var line = new BoxView
 					   {
 						   BackgroundColor = lineColor, VerticalOptions = LayoutOptions.Center, HeightRequest=8
@@ -149,6 +149,8 @@ namespace DralaNor.Classes.UI;
 					line.HorizontalOptions=LayoutOptions.CenterAndExpand;
 					line.WidthRequest=buttonWidth;
 				}
+				groupGrid.Add(line, c, 0);
+				groupGrid.Add(buttons[c], c, 0);
 			}
 			
 			HighlightSelectedTab();

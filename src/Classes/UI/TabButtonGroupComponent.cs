@@ -129,6 +129,7 @@ namespace DralaNor.Classes.UI;
             {
                 tab.Highlight(tab.tabIndex == selectedIndex);
             }
+            Grid.SetColumn(underlineSelected, selectedIndex);
         }
 
         /// <summary>
@@ -175,16 +176,24 @@ namespace DralaNor.Classes.UI;
                });
             }
 
+            // With a title, the title takes the first row and the tabs the second.
+            int tabsRow = 0;
             if(Title != "")
             {
-                // The title container spans two columns, but it is never added to the grid.
+                groupGrid.Add(TitleContainer, 0, 0);
                 Grid.SetColumnSpan(TitleContainer, 2);
+                tabsRow = 1;
             }
+
+            for (int c = 0; c < tabs.Count; c++)
+            {
+                groupGrid.Add(tabs[c], c, tabsRow);
+            }
+            groupGrid.Add(underlineSelected, selectedIndex, tabsRow);
             
             HighlightSelectedTab();
             
-            // The grid is rebuilt each time and becomes the content; tabs and underline are never
-            // added to it.
+            // The grid is rebuilt each time and becomes the content.
             this.Content = groupGrid;
         }
     }

@@ -58,6 +58,7 @@ public class ToogleButtonComponent : Microsoft.Maui.Controls.ContentView
             Margin = 0,
             Source = IsSelected ? "toggle_on" : "toggle_off",
         };
+        Button.Clicked += OnButtonClicked;
         
         // These bounds have no effect, since the button sits in a StackLayout, not an
         // AbsoluteLayout.

@@ -13,11 +13,11 @@ public class ImageSourceFactory
 		if (DeviceInfo.Platform == DevicePlatform.Android)
 		{
 			return ImageSource.FromStream(
-				() => new MemoryStream(new WebClient().DownloadData(_url))
+				() => { using var webClient = new WebClient(); return new MemoryStream(webClient.DownloadData(_url)); }
 			);
 		}
 		return ImageSource.FromStream(
-			() => new MemoryStream(new WebClient().DownloadData(_url))
+			() => { using var webClient = new WebClient(); return new MemoryStream(webClient.DownloadData(_url)); }
 		);
 	}
 }
