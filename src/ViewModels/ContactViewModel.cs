@@ -137,7 +137,7 @@ namespace DralaNor.ViewModels
             }
             else
             {
-                if (string.IsNullOrEmpty(Message))
+                if (string.IsNullOrEmpty(Name) || string.IsNullOrEmpty(Email) || string.IsNullOrEmpty(Message))
                 {
                     Dialog.HideLoading();
                     await PageDelegate.DisplayAlert(Translations.Translations.Error, Translations.Translations.CannotSendBecauseSomeFieldsBlank, Translations.Translations.Continue);

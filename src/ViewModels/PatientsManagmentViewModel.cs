@@ -109,9 +109,14 @@ namespace DralaNor.ViewModels
                 return;
             }
 
-            // The server call is started but not awaited, so the local storage update, the message
-            // and the navigation below go ahead without waiting for it to finish or fail.
-            DependencyService.Get<PatientsRestAPIClientService>(DependencyFetchTarget.GlobalInstance).SelectActivePatient(new SelectPatientRequest { Id = patient.Id }).GetAwaiter();
+            // The local storage update, the message and the navigation below follow only once the
+            // server has changed the active patient.
+            DefaultResponse response = await DependencyService.Get<PatientsRestAPIClientService>(DependencyFetchTarget.GlobalInstance).SelectActivePatient(new SelectPatientRequest { Id = patient.Id });
+            if (response?.Valid != true)
+            {
+                Dialog.Alert(Translations.Translations.CannotDoOperationTryAgainLater);
+                return;
+            }
             // The stored active patient is the JSON of the whole selected Patient object.
             DependencyService.Get<SecureStorageService>().SetValue("active_patient", JsonConvert.SerializeObject(patient), isFile: false);
 

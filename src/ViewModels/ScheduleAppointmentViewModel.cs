@@ -876,7 +876,7 @@ public class ScheduleAppointmentViewModel : BaseViewModel, IAlertByVM, IConfirmB
         {
             // UUID is stored inside the DTO because it is necesary for the update where the is no query param in the api call (because we need more data than just the uuid)
             // UUID is used to identifie if it is an update (schedule from the manage appointment screen) or a new appointment process (schedule from login and choosing insurance when the user is new)
-            appointment.UUID = string.IsNullOrEmpty(appointmentToEdit.UUID) ? appointment.UUID : appointmentToEdit.UUID; 
+            appointment.UUID = string.IsNullOrEmpty(appointmentToEdit.UUID) ? null : appointmentToEdit.UUID; 
             if(string.IsNullOrEmpty(appointment.UUID))
             {
                 await ShowOrUpdateLoadingAsync(Translations.Translations.SchedulingAppointment);
@@ -884,7 +884,7 @@ public class ScheduleAppointmentViewModel : BaseViewModel, IAlertByVM, IConfirmB
                 appointment.UUID = currentPatient.Id;
                 AppointmentResponse appointmentResponse = await createAppointment(appointment);
 
-                if (!appointmentResponse.Valid || appointmentResponse.Appointment == null)
+                if (appointmentResponse?.Valid != true || appointmentResponse.Appointment == null)
                 {
                     await HideLoadingAsync();
 
@@ -908,7 +908,7 @@ public class ScheduleAppointmentViewModel : BaseViewModel, IAlertByVM, IConfirmB
                 await ShowOrUpdateLoadingAsync(Translations.Translations.ReschedulingAppointment);
                 DefaultResponse response = await modifyUpcomingAppointment(appointment);
 
-                if (!response.Valid)
+                if (response?.Valid != true)
                 {
                     await HideLoadingAsync();
 

@@ -68,7 +68,7 @@ namespace DralaNor.ViewModels
 
                        // The profile locale is updated only when the user fetch succeeds. The
                        // local culture switch and data reload below run even if it fails.
-                       if (getUserResponse.Valid) {
+                       if (getUserResponse?.Valid == true) {
                            this.user = getUserResponse.user;
                            //We prepare the data with the new language to update the user in the system
                            this.user.Locale = conf.keyLang.Replace("-", "_");

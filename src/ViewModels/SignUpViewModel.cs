@@ -251,9 +251,9 @@ public class SignUpViewModel : BaseViewModel, IAlertByVM, IConfirmByVM
 		{
 			CurrentUser.Insured = null;
 		}
-		// Phones[1] is the optional second phone; it is dropped when empty so it is not sent,
-		// which needs at least two entries to exist.
-		if (string.IsNullOrEmpty(CurrentUser.Phones[1].Number))
+		// Phones[1] is the optional second phone; it is dropped when empty so it is not sent, and
+		// stays dropped when the form is sent again after a refusal.
+		if (CurrentUser.Phones.Count > 1 && string.IsNullOrEmpty(CurrentUser.Phones[1].Number))
 		{
 			CurrentUser.Phones.RemoveAt(1);
 		}
@@ -277,23 +277,24 @@ public class SignUpViewModel : BaseViewModel, IAlertByVM, IConfirmByVM
 				};
 			}
 			RegisterObject.Gap = appointment.Gap.formatData();
-			// The key is deleted before the request is sent, so if registration fails the pending
-			// appointment is not kept for a retry.
-			serviceStorage.DeleteKey("appointmentNoLogin");
 			withAppointment = true;
 		}
 		RegisterObject.User = CurrentUser;
 		SignUpResponse res = await registerUser();
-		// A null response would throw here; only Valid is checked.
-		if (!res.Valid)
+		// No response (no network) is told as an operation that could not be done.
+		if (res?.Valid != true)
 		{
-			ErrorMsgPopUp = res.Message;
+			ErrorMsgPopUp = res?.Message ?? Translations.Translations.CannotDoOperationTryAgainLater;
 			ShowErrorPopUp = true;
 			OnPropertyChanged("ErrorMsgPopUp");
 			OnPropertyChanged("ShowErrorPopUp");
 		}
 		else
 		{
+			// The appointment chosen before signing up went with the registration, so it is removed
+			// from storage only now; a refused registration keeps it for a retry.
+			if (withAppointment)
+				serviceStorage.DeleteKey("appointmentNoLogin");
 			// The registered email is kept so a later screen can reuse it.
 			DependencyService.Get<SecureStorageService>().SetValue("newRegisteredMail", CurrentUser.Login);
 			await Application.Current.MainPage.Navigation.PushAsync(new SuccessSignUpPage(withAppointment, res.Message));
@@ -313,7 +314,7 @@ public class SignUpViewModel : BaseViewModel, IAlertByVM, IConfirmByVM
 	internal async void FindCityByPostalCode()
 	{
 		CitiesResponse citiesResponse = await DependencyService.Get<CatalogRestAPIClientService>().GetCitiesByPostalCode(CurrentUser.Address.PostalCode);
-		if (citiesResponse.Valid == true && citiesResponse.Cities.Count > 0)
+		if (citiesResponse?.Valid == true && citiesResponse.Cities.Count > 0)
 		{
 			City city = citiesResponse.Cities.Last();
 			CurrentUser.Address.Location.State = city.Province;

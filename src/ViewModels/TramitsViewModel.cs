@@ -95,11 +95,12 @@ public class TramitsViewModel : BaseViewModel
     {
         MenuOptionCell[] row = new MenuOptionCell[9];
         int rowIndex = 1, colIndex = 0, validCellIndex = 0;
-        // Reads all nine cells; slots 4 to 8 are null unless they were set somewhere else, and a
-        // null here throws.
+        // Reads all nine cells; slots 4 to 8 stay null unless they were set somewhere else.
         for (var i = 0; i < row.Length; i++)
         {
             row[i] = Cells[i];
+            if (row[i] == null)
+                continue;
             if (row[i].IsVisible)
             {
                 colIndex = validCellIndex % 2;
@@ -133,7 +134,7 @@ public class TramitsViewModel : BaseViewModel
             var appointmentsRestAPIClientService = DependencyService.Get<AppointmentsRestAPIClientService>();
             PatientsResponse getPatientsFromIPSResponse = await DependencyService.Get<PatientsRestAPIClientService>().GetPatients();
             // When the patient list fails, the booking stays stored and is tried again next time.
-            if (!getPatientsFromIPSResponse.Valid)
+            if (getPatientsFromIPSResponse?.Valid != true)
                 return;
             Patient mainPatient = getPatientsFromIPSResponse.Patients.Find(x => !x.IsHolded);
             appointment.UUID = mainPatient.Id;

@@ -48,8 +48,8 @@ public class UpcomingAppointmentsViewModel : BaseViewModel
             CleanData();
             var resHosp = await getHospitals();
             // A failed hospital load leaves Hospitals as it was, null on the first load, and the
-            // lookup below then throws into the catch.
-            if (resHosp.Valid)
+            // appointments are then listed without their hospital.
+            if (resHosp?.Valid == true)
             {
                 Hospitals = resHosp.Hospitals;
             }
@@ -65,14 +65,14 @@ public class UpcomingAppointmentsViewModel : BaseViewModel
             }
             else
             {
-                resAppointments = response.Appointments;
+                resAppointments = response.Appointments ?? new List<Appointment>();
                 Appointments.Clear();
                 // Items are marked and linked before the collection is replaced, so the bound view
                 // only sees finished items.
                 foreach(var appointment in resAppointments)
                 {
                     appointment.IsUpcoming = true;
-                    appointment.Gap.Hospital = Hospitals.FirstOrDefault(x => x.UUID == appointment.Gap.HospitalUUID);
+                    appointment.Gap.Hospital = Hospitals?.FirstOrDefault(x => x.UUID == appointment.Gap.HospitalUUID);
                 }
                 MainThread.BeginInvokeOnMainThread(() =>
                 {

@@ -123,7 +123,7 @@ namespace DralaNor.ViewModels.MySpace
             AppointmentsRestAPIClientService restAPIClient = DependencyService.Get<AppointmentsRestAPIClientService>();
             AppointmentResponse ret = await restAPIClient.ConfirmAppointment(appointment);
 
-            if (ret.Valid) {
+            if (ret?.Valid == true) {
                 // The confirmed item is found by UUID and replaced with the server's copy.
                 int index = appointments.ToList<Appointment>().FindIndex(x => x.UUID == appointment.UUID);
                 appointments[index] = ret.Appointment;

@@ -101,7 +101,7 @@ namespace DralaNor.ViewModels.MySpace
             if (LoadedReports) return;
             UserDialogs.Instance.ShowLoading(Translations.Translations.LoadingReports);
             ClinicalReportsResponse clinicalReportsResponse = await getClinicalReports();
-            if (clinicalReportsResponse.Valid)
+            if (clinicalReportsResponse?.Valid == true)
             {
                 LoadedReports = true;
                 ClinicalReports = clinicalReportsResponse.Reports;
@@ -119,7 +119,7 @@ namespace DralaNor.ViewModels.MySpace
             if (LoadedDiagnostics) return;
             UserDialogs.Instance.ShowLoading(Translations.Translations.LoadingDiagnosticTests);
             DiagnosticTestsResponse diagnosticTestsResponse = await getDiagnosticTests();
-            if (diagnosticTestsResponse.Valid)
+            if (diagnosticTestsResponse?.Valid == true)
             {
                 LoadedDiagnostics = true;
                 DiagnosticTests = diagnosticTestsResponse.DiagnosisTests;

@@ -53,7 +53,7 @@ namespace DralaNor.ViewModels.MySpace
         private async Task LoadInsurances()
         {
             InsurancesResponse insurancesResponse = await getInsurances();
-            if (insurancesResponse.Valid)
+            if (insurancesResponse?.Valid == true)
             {
                 Insurances = insurancesResponse.Insurances;
                 // A blank first entry lets the picker show "no insurance"; its null Code is what
@@ -75,15 +75,16 @@ namespace DralaNor.ViewModels.MySpace
             UserResponse userResponse = await getUserInfo();
             OriginalUser = userResponse.user;
             // The form expects exactly two phones, mobile at index 0 and landline at index 1: with
-            // two or more the list order is reversed, with one a blank landline is appended. With
-            // no phones only one entry exists and index 1 access fails.
+            // two or more the list order is reversed, with one a blank landline is appended, and
+            // with none a blank mobile comes first.
+            if (OriginalUser.Phones.Count == 0) { OriginalUser.Phones.Add(new Phone { Type = "MOBILE", Number = "" }); }
             if (OriginalUser.Phones.Count > 1) { OriginalUser.Phones.Reverse(); }
             else { OriginalUser.Phones.Add(new Phone { Type = "LANDLINE", Number = "" }); }
             Username = userResponse.user.FullName;
             if(OriginalUser.Insured != null && OriginalUser.Insured.Insurance != null && OriginalUser.Insured.Insurance != null)
             {
-                // If the code is not in the catalogue this yields null.
-                OriginalUser.Insured.Insurance = Insurances.FirstOrDefault(x => x.Code == OriginalUser.Insured.Insurance.Code);
+                // If the catalogue did not load or lacks the code, the user's own insurance is kept.
+                OriginalUser.Insured.Insurance = Insurances?.FirstOrDefault(x => x.Code == OriginalUser.Insured.Insurance.Code) ?? OriginalUser.Insured.Insurance;
             } else
             {
                 OriginalUser.Insured = new Insured() { Insurance = new Insurance { Code = null, Name = "" }, Policy = "" };
@@ -104,21 +105,24 @@ namespace DralaNor.ViewModels.MySpace
             CurrentUser.LastActivity = DateTime.Now;
             // An empty country code is sent as "ES".
             if (string.IsNullOrEmpty(CurrentUser.Address.Location.CountryCode)) { CurrentUser.Address.Location.CountryCode = "ES"; }
-            // Choosing the blank insurance entry sends no insurance at all.
-            if (CurrentUser.Insured == null || CurrentUser.Insured.Insurance.Code == null) { CurrentUser.Insured = null; }
             emptyFieldsDetected = comprovaCampsObligatoris();
             OnPropertyChanged("emptyFieldsDetected");
             if (!emptyFieldsDetected)
             {
+                // Choosing the blank insurance entry sends no insurance at all.
+                if (CurrentUser.Insured == null || CurrentUser.Insured.Insurance.Code == null) { CurrentUser.Insured = null; }
                 // A blank landline is dropped before sending; LoadUserInfo afterwards re-adds the
                 // placeholder.
                 if (string.IsNullOrEmpty(CurrentUser.Phones[1].Number)) { CurrentUser.Phones.RemoveAt(1); }
                 UserDialogs.Instance.ShowLoading(Translations.Translations.ModifyingUser);
 
-                await modifyUser();
+                UserResponse response = await modifyUser();
 
                 UserDialogs.Instance.HideLoading();
-                await Application.Current.MainPage.Navigation.PushModalAsync(new PopUpPage(false, Translations.Translations.PersonalDataChanged, Translations.Translations.PersonalDataModifiedSuccessfully, null));
+                if (response?.Valid == true)
+                    await Application.Current.MainPage.Navigation.PushModalAsync(new PopUpPage(false, Translations.Translations.PersonalDataChanged, Translations.Translations.PersonalDataModifiedSuccessfully, null));
+                else
+                    await Application.Current.MainPage.Navigation.PushModalAsync(new PopUpPage(true, errorTitle, Translations.Translations.CannotDoOperationTryAgainLater, null));
                 await LoadUserInfo();
             }
         }
@@ -178,7 +182,7 @@ namespace DralaNor.ViewModels.MySpace
         {
             CatalogRestAPIClientService catalogRestAPIClientService = DependencyService.Get<CatalogRestAPIClientService>();
             CitiesResponse cities = await catalogRestAPIClientService.GetCitiesByPostalCode(CurrentUser.Address.PostalCode);
-            if (cities.Valid)
+            if (cities?.Valid == true && cities.Cities.Count > 0)
             {
                 City city = cities.Cities.Last();
                 CurrentUser.Address.Location.State = city.Province;

@@ -78,19 +78,25 @@ namespace DralaNor.ViewModels.MySpace
             {
                 IsEdit = false;
                 UserDialogs.Instance.ShowLoading(Translations.Translations.UpdatingPermission);
-                await UpdateSharedPermission();
-                await Application.Current.MainPage.DisplayAlert(Translations.Translations.PermissionUpdated, Translations.Translations.PermissionUpdatedSuccessfully, Translations.Translations.OK);
+                DefaultResponse response = await UpdateSharedPermission();
+                if (response?.Valid == true)
+                    await Application.Current.MainPage.DisplayAlert(Translations.Translations.PermissionUpdated, Translations.Translations.PermissionUpdatedSuccessfully, Translations.Translations.OK);
+                else
+                    await Application.Current.MainPage.DisplayAlert(Translations.Translations.Error, Translations.Translations.CannotDoOperationTryAgainLater, Translations.Translations.OK);
             } else if (!string.IsNullOrEmpty(CurrentShareInfoPermission.Login))
             {
                 DefaultResponse hisIdResponse = await GetHisIdFromMail(CurrentShareInfoPermission.Login);
-                if (hisIdResponse.Valid)
+                if (hisIdResponse?.Valid == true)
                 {
                     if (hisIdResponse.Message != "")
                     {
                         CurrentShareInfoPermission.Id = hisIdResponse.Message;
                         UserDialogs.Instance.ShowLoading(Translations.Translations.AddingPermission);
-                        await AddSharedPermission();
-                        await Application.Current.MainPage.DisplayAlert(Translations.Translations.SharedSuccessfully, Translations.Translations.YouShareYourClinicalDataToUser, Translations.Translations.OK);
+                        DefaultResponse response = await AddSharedPermission();
+                        if (response?.Valid == true)
+                            await Application.Current.MainPage.DisplayAlert(Translations.Translations.SharedSuccessfully, Translations.Translations.YouShareYourClinicalDataToUser, Translations.Translations.OK);
+                        else
+                            await Application.Current.MainPage.DisplayAlert(Translations.Translations.CannotShare, Translations.Translations.CannotDoOperationTryAgainLater, Translations.Translations.OK);
                     } else
                     {
                         await Application.Current.MainPage.DisplayAlert(Translations.Translations.CannotShare, Translations.Translations.UserNotFound, Translations.Translations.OK);
@@ -116,9 +122,10 @@ namespace DralaNor.ViewModels.MySpace
         private async void DeletePermission()
         {
             UserDialogs.Instance.ShowLoading(Translations.Translations.DeletingPermission);
-            await DeleteSharedPermission();
-            // Removed locally without refetching; the result of the server call is not checked.
-            ShareInfoPermissionList.Remove(ShareInfoPermissionToBeRemoved);
+            DefaultResponse response = await DeleteSharedPermission();
+            // Removed locally without refetching, once the server has removed it.
+            if (response?.Valid == true)
+                ShareInfoPermissionList.Remove(ShareInfoPermissionToBeRemoved);
             CurrentShareInfoPermission = new SharedPermission();
             DeletePermissionClicked = false;
             updateView();
@@ -128,7 +135,7 @@ namespace DralaNor.ViewModels.MySpace
         private async void GetPermissions()
         {
             SharedPermissionsResponse sharedPermissionsResponse = await DependencyService.Get<PatientsRestAPIClientService>().GetSharedPermissions();
-            if (sharedPermissionsResponse.Valid)
+            if (sharedPermissionsResponse?.Valid == true)
             {
                 ShareInfoPermissionList.Clear();
                 foreach (SharedPermission sp in sharedPermissionsResponse.SharedPermissions)
@@ -149,19 +156,19 @@ namespace DralaNor.ViewModels.MySpace
             OnPropertyChanged("NotEditing");
         }
 
-        private async Task AddSharedPermission()
+        private async Task<DefaultResponse> AddSharedPermission()
         {
-            await DependencyService.Get<PatientsRestAPIClientService>().AddSharedPermission(CurrentShareInfoPermission);
+            return await DependencyService.Get<PatientsRestAPIClientService>().AddSharedPermission(CurrentShareInfoPermission);
         }
 
-        private async Task UpdateSharedPermission()
+        private async Task<DefaultResponse> UpdateSharedPermission()
         {
-            await DependencyService.Get<PatientsRestAPIClientService>().UpdateSharedPermission(CurrentShareInfoPermission);
+            return await DependencyService.Get<PatientsRestAPIClientService>().UpdateSharedPermission(CurrentShareInfoPermission);
         }
 
-        private async Task DeleteSharedPermission()
+        private async Task<DefaultResponse> DeleteSharedPermission()
         {
-            await DependencyService.Get<PatientsRestAPIClientService>().DeleteSharedPermission(ShareInfoPermissionToBeRemoved.Id);
+            return await DependencyService.Get<PatientsRestAPIClientService>().DeleteSharedPermission(ShareInfoPermissionToBeRemoved.Id);
         }
 
         private async Task<DefaultResponse> GetHisIdFromMail(string login)

@@ -49,7 +49,7 @@ namespace DralaNor.ViewModels.MySpace
                 var user = await getUser();
                 // An invalid user response skips unsubscribing and logout entirely; only the
                 // loading indicator is hidden.
-                if (user.Valid == true)
+                if (user?.Valid == true)
                 {
                     if (!string.IsNullOrEmpty(Email))
                     {
@@ -78,9 +78,21 @@ namespace DralaNor.ViewModels.MySpace
                     // The unsubscribe request needs the stored HisId, so it must be set before
                     // calling unsubscribeUser.
                     Unsubscription.HisId = secureStorege.GetValue("HisId", false);
-                    // The response is not inspected; session reset and local logout run whatever
-                    // the server returns.
-                    await unsubscribeUser();
+                    // Session reset and local logout run only once the server has closed the
+                    // account; a refusal is shown in the error popup.
+                    DefaultResponse response = await unsubscribeUser();
+                    if (response?.Valid != true)
+                    {
+                        ErrorTitlePopUp = Translations.Translations.Error;
+                        ErrorMsgPopUp = Translations.Translations.CannotDoOperationTryAgainLater;
+                        ShowErrorPopUp = true;
+                        OnPropertyChanged("ErrorTitlePopUp");
+                        OnPropertyChanged("ErrorMsgPopUp");
+                        OnPropertyChanged("ShowErrorPopUp");
+                        await Application.Current.MainPage.Navigation.PopModalAsync();
+                        Acr.UserDialogs.UserDialogs.Instance.HideLoading();
+                        return;
+                    }
                     HTTPClientService httpRestAPIClientService = DependencyService.Get<UserRestAPIClientService>();
                     await httpRestAPIClientService.ResetSessionData(false, false);
                     httpRestAPIClientService.LocalLogout();
