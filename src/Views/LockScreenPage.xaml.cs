@@ -112,7 +112,7 @@ public partial class LockScreenPage : ELNELORContentPage
                 // Any result other than success marks the app as locked in secure storage.
                 DependencyService.Get<SecureStorageService>().SetValue("locked", "true");
                 bool canShowErrorFingerPrint = true;
-                switch(result.Status){
+                switch(result?.Status){
                     case BiometricAuthenticationStatus.Failed:
                         lockScreenViewModel.ErrorMsgPopUp = Translations.Translations.FingerPrintOperationFailed;
                         break;

@@ -29,6 +29,7 @@ namespace DralaNor.Views
 		/// on each tick and stops once it is false.
 		/// </summary>
 		private volatile bool checkImmediateAppointmentsButton = false;
+		private int immediateAppointmentsTimer = 0;
 
 		/// <summary>
 		/// Holds whichever view currently fills ContentContainer (sign-in, PIN entry or
@@ -289,13 +290,14 @@ namespace DralaNor.Views
 				openedPopUpAppointmentType = false;
 				OnPropertyChanged("openedPopUpAppointmentType");
 			});
-			// A new timer starts on every appearance. One from an earlier appearance that has not
-			// ticked since the flag was cleared sees it set again and keeps running too.
+			// A new timer starts on every appearance; one from an earlier appearance stops at its
+			// next tick, even when the flag is set again.
 			this.checkImmediateAppointmentsButton = true;
+			int timer = ++this.immediateAppointmentsTimer;
 			// Ticks every minute. Returning true keeps the timer; false stops it for good.
 			this.Dispatcher.StartTimer(new TimeSpan(0, 1, 0), () =>
 			{
-				if(checkImmediateAppointmentsButton)
+				if(checkImmediateAppointmentsButton && timer == this.immediateAppointmentsTimer)
                 {
                     if (this.ActivePatient != null)
                     {

@@ -72,8 +72,8 @@ namespace DralaNor.Views
         }
 
         /// <summary>
-        /// Sends the lock-screen request only when the stored "locked" flag is exactly the string
-        /// "true"; a missing key counts as unlocked.
+        /// Sends the lock-screen request when the stored "locked" flag is exactly the string
+        /// "true"; a missing key counts as unlocked, and the appointments page opens.
         /// </summary>
         private void ShowAppointment(string AppointmentId)
         {
@@ -97,6 +97,10 @@ namespace DralaNor.Views
                 // The lock screen carries the appointment id, so that screen opens the appointment
                 // once the user unlocks.
                 MessagingCenter.Instance.Send<NotificationsPage, LockScreenWithSelectedSectionPageData>(this, "LockScreen", lockScreenWithSelectedSectionPageData);
+            }
+            else
+            {
+                Navigation.PushAsync(new MySpace.AppointmentsPage(AppointmentId));
             }
         }
         private void OnUnlockCallbackEventHandler(object sender, OnUnlockCallbackEventArgs args)

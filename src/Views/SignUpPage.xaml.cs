@@ -58,7 +58,7 @@ public partial class SignUpPage : ELNELORContentPage
 
     private void CheckUser(object sender, EventArgs args)
     {
-        string patternMail = @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$";
+        string patternMail = @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$";
         if (string.IsNullOrWhiteSpace(signUpViewModel.CurrentUser.Login) || !System.Text.RegularExpressions.Regex.IsMatch(signUpViewModel.CurrentUser.Login, patternMail)){
             this.signUpViewModel.invalidFormatMail = true;
             return;

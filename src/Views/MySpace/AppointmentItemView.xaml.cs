@@ -55,7 +55,8 @@ namespace DralaNor.Views.MySpace
 			if (DeviceInfo.Platform == DevicePlatform.iOS || (statusWrite == PermissionStatus.Granted && DeviceInfo.Platform == DevicePlatform.Android))
 				calendars = await CalendarStore.Default.GetCalendars(); //Varis calendaris on afegir-ho
 
-			if (calendars.Count() > 0)
+			// Only a writable calendar can take the event; with none the alert below is shown.
+			if (calendars.Any(x => !x.IsReadOnly))
 			{
 				// A writable calendar whose name contains "@" or "my" is preferred; otherwise the
 				// last writable calendar is used.
@@ -82,7 +83,7 @@ namespace DralaNor.Views.MySpace
 
             if (DeviceInfo.Platform == DevicePlatform.iOS)
             {
-				await Launcher.OpenAsync("http://maps.apple.com/?t=k&z=10&ll=" + latitud + "," + longitud + "&q=" + app.Gap.Hospital.Name);
+				await Launcher.OpenAsync("http://maps.apple.com/?t=k&z=10&ll=" + latitud.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + longitud.ToString(System.Globalization.CultureInfo.InvariantCulture) + "&q=" + app.Gap.Hospital.Name);
 			}
 			else if (DeviceInfo.Platform == DevicePlatform.Android)
 			{

@@ -92,7 +92,7 @@ namespace DralaNor.Views.MySpace
 
 			InitializeComponent();
 			InitializePageConfiguration();
-            Task.Run(async () =>
+            MainThread.BeginInvokeOnMainThread(() =>
             {
 				ScheduleAppointmentViewModel = new ScheduleAppointmentViewModel(null, null);
 				popUpCancel.BindingContext = ScheduleAppointmentViewModel;
@@ -251,7 +251,7 @@ namespace DralaNor.Views.MySpace
 		{
 			base.OnDisappearing();
 			MessagingCenter.Unsubscribe<ArchivedAppointmentItemView, Appointment>(this, "reuseAppointment");
-			MessagingCenter.Unsubscribe<AppointmentsRestAPIClientService>(this, "hideLoading");
+			MessagingCenter.Unsubscribe<App>((App)App.Current, "hideLoading");
 			MessagingCenter.Unsubscribe<ArchivedAppointmentItemView, Appointment>(this, "openReceipt");
 			MessagingCenter.Unsubscribe<AppointmentItemView, Appointment>(this, "modifyAppointment");
 			MessagingCenter.Unsubscribe<AppointmentItemView, Appointment>(this, "showPopUpCancelAppointment");

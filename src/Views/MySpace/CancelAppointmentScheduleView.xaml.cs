@@ -24,22 +24,25 @@ public partial class CancelAppointmentScheduleView : ContentView
         // any other type.
         ScheduleAppointmentViewModel vm = (ScheduleAppointmentViewModel)this.BindingContext;
 
-        // With no current patient, this pops to the root page. Execution then continues into the
-        // UUID check below.
+        // With no current patient, this pops to the root page and goes no further.
         if (vm.currentPatient == null)
         {
             vm.cancelAppointmentCancellation();
             await Application.Current.MainPage.Navigation.PopToRootAsync();
+            return;
         }
         if( !string.IsNullOrEmpty(vm.appointment.UUID) || !string.IsNullOrEmpty(vm.appointmentToEdit.UUID))
         {
             UserDialogs.Instance.ShowLoading(Translations.Translations.CancellingAppointment);
             // An appointment being scheduled takes precedence. The id of the appointment being
             // edited is used only when the scheduled one has none.
-            await deleteAppointment(string.IsNullOrEmpty(vm.appointment.UUID) ? vm.appointmentToEdit.UUID : vm.appointment.UUID);
+            DefaultResponse response = await deleteAppointment(string.IsNullOrEmpty(vm.appointment.UUID) ? vm.appointmentToEdit.UUID : vm.appointment.UUID);
             UserDialogs.Instance.HideLoading();
             vm.cancelAppointmentCancellation();
-            await vm.showPopUpCancelSuccessful();
+            if (response?.Valid == true)
+                await vm.showPopUpCancelSuccessful();
+            else
+                await Application.Current.MainPage.Navigation.PushModalAsync(new Utils.PopUpPage(true, Translations.Translations.Error, Translations.Translations.CannotDoOperationTryAgainLater, null));
         }
     }
 
