@@ -92,6 +92,8 @@ public static class ServerApp
         app.MapGet("/{dev}/user", (HttpContext c) => new { Valid = true, user = U(c).User });
         app.MapPut("/{dev}/user", (HttpContext c, JsonObject user) =>
         {
+            // A document number belongs to one user only.
+            if (d.Users.Any(o => o != U(c) && (string)o.User?["Nif"] == (string)user["Nif"])) return new { Valid = false, user = U(c).User };
             d.SetUser(U(c), user);
             return new { Valid = true, user = U(c).User };
         });

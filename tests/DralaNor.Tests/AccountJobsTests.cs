@@ -81,7 +81,8 @@ namespace DralaNor.Tests
             using var app = new AppSession();
             var users = app.Data.Users.Count;
 
-            var screen = app.Run("tap Usuari nou", "type 1 nova@example.com", "tap Següent", "type 2 Laia", "tap Nou compte");
+            // An address whose domain ends in four letters is a valid one.
+            var screen = app.Run("tap Usuari nou", "type 1 nova@example.info", "tap Següent", "type 2 Laia", "tap Nou compte");
             Assert.Contains("No s'ha pogut completar el registre | Cal omplir el primer cognom.", screen);
             Assert.DoesNotContain("Cal omplir el nom.", screen);
 

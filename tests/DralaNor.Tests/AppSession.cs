@@ -20,6 +20,9 @@ namespace DralaNor.Tests
 
         public AppSession()
         {
+            // The server's seed days and hours are of the phone's time zone, which the host sets for the app.
+            Environment.SetEnvironmentVariable("TZ", "Europe/Madrid");
+            TimeZoneInfo.ClearCachedData();
             server = ServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
             server.StartAsync().GetAwaiter().GetResult();
             Environment.SetEnvironmentVariable("DRALANOR_API_URL", server.Urls.First());
@@ -37,6 +40,10 @@ namespace DralaNor.Tests
                 screen = Host.Run(command);
             return screen;
         }
+
+        /// <summary>The phone loses its network (false) or has it back (true).</summary>
+        public void Network(bool on) =>
+            Environment.SetEnvironmentVariable("DRALANOR_API_URL", on ? server.Urls.First() : "http://127.0.0.1:1");
 
         /// <summary>Signs in from the log-in page and sets up the PIN; returns the dashboard.</summary>
         public string SignIn(string email = "anna.puig@example.com", string password = "Anna-2026", string pin = "1234")

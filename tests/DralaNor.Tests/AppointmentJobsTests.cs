@@ -52,6 +52,25 @@ namespace DralaNor.Tests
         }
 
         [Fact]
+        public void J9_ABookingThatFailsCanBeConfirmedAgain()
+        {
+            using var app = new AppSession();
+            app.SignIn();
+            var before = app.Data.Appointments.Count;
+            var confirm = FillBooking(app);
+
+            app.Network(false);
+            var screen = app.Run("tap " + No(confirm, @"button ""Confirmar la cita"""));
+            Assert.Contains("\"No s'ha pogut demanar la cita | Alguna cosa ha fallat en demanar la cita. Torna-ho a provar. | D'acord\"", screen);
+            Assert.Equal(before, app.Data.Appointments.Count);
+            app.Network(true);
+            screen = app.Run("tap D'acord", "tap " + No(confirm, @"button ""Confirmar la cita"""));
+
+            Assert.Contains("=== SuccessfulAppointmentScheduledPage", screen);
+            Assert.Equal(before + 1, app.Data.Appointments.Count);
+        }
+
+        [Fact]
         public void J9_AnUnmarkedDayIsUnavailable()
         {
             using var app = new AppSession();
@@ -84,6 +103,37 @@ namespace DralaNor.Tests
             var booked = app.Data.Appointments.Last();
             Assert.Equal(before + 1, app.Data.Appointments.Count);
             Assert.Equal(("P1", "D2", "PRIVATE"), (booked.HisId, booked.Gap.DoctorCode, booked.Type));
+        }
+
+        [Fact]
+        public void J10_AGuestBookingOutlivesASignUpThatFailsAndIsPostedOnceSignedIn()
+        {
+            using var app = new AppSession();
+            var screen = app.Run("tap Demanar cita sense registrar-se", "pick 2 Privada", "pick 4 Dermatologia", "pick 6 Marc Serra Puig", "pick 8 Primera visita");
+            screen = TapMarkedDay(app, screen);
+            screen = app.Run($"pick {No(screen, "picker")} a les");
+            screen = app.Run("tap " + No(screen, @"button ""Confirmar la cita"""));
+            screen = app.Run("tap " + No(screen, @"button ""Confirmar la cita"""), "tap Registrar-se");
+            app.Run("type 1 laia.ferrer@example.com", "tap Següent",
+                "type 2 Laia", "type 3 Ferrer", "type 4 Roca", "type 7 12345679S", "type 8 Carrer Major", "type 9 12",
+                "type 13 08201", "type 17 612345678", "pick 20 1990-05-17", "pick 22 Dona");
+            var before = app.Data.Appointments.Count;
+
+            // Without network the postal code finds nothing and the sign-up fails, sent twice with the second phone empty.
+            app.Network(false);
+            screen = app.Run("type 13 08201");
+            Assert.Contains("[14] entry \"\": \"Sabadell\"", screen);
+            Assert.DoesNotContain("! error", screen);
+            screen = app.Run("tap Nou compte", "tap D'acord", "tap Nou compte");
+            Assert.Contains("tap \"No s'ha pogut fer l'operació. Torna-ho a provar més tard. | D'acord\"", screen);
+            Assert.DoesNotContain("! error", screen);
+            app.Network(true);
+
+            // The user signs in instead, and the booking is posted then.
+            app.Run("tap D'acord", "back");
+            Assert.Contains("! alert \"Cita desada correctament\"", app.SignIn());
+            Assert.Null(app.Data.User("laia.ferrer@example.com"));
+            Assert.Equal(before + 1, app.Data.Appointments.Count);
         }
 
         [Fact]
@@ -142,7 +192,17 @@ namespace DralaNor.Tests
             var a3 = app.Data.Appointments.Find(a => a.UUID == "A3");
 
             var screen = app.Run("tap Cites");
-            screen = app.Run($"tap {int.Parse(No(screen, @"item ""Traumatologia[^\n]*Porteu")) + 5}");
+            var cancel = $"tap {int.Parse(No(screen, @"item ""Traumatologia[^\n]*Porteu")) + 5}";
+            // Without network the cancellation fails, is told so, and the appointment stays.
+            app.Network(false);
+            screen = app.Run(cancel);
+            screen = app.Run("tap " + No(screen, @"button ""Anul·lar la cita"""));
+            Assert.Contains("=== PopUpPage", screen);
+            Assert.Contains("\"No s'ha pogut fer l'operació. Torna-ho a provar més tard.\"", screen);
+            Assert.Contains(a3, app.Data.Appointments);
+            app.Network(true);
+
+            screen = app.Run("tap D'acord", cancel);
             screen = app.Run("tap " + No(screen, @"button ""Anul·lar la cita"""));
 
             Assert.DoesNotContain(a3, app.Data.Appointments);
@@ -185,6 +245,11 @@ namespace DralaNor.Tests
 
             app.Run("tap " + No(screen, @"tap ""\[document.png\]"""));
             Assert.EndsWith(".pdf", app.Host.Opened.Last());
+            // Without network the receipt cannot be had, and the user is told so.
+            app.Network(false);
+            screen = app.Run("tap " + No(screen, @"tap ""\[document.png\]"""));
+            Assert.Contains("! alert \"\": \"No s'ha pogut obtenir el document.\"", screen);
+            Assert.DoesNotContain("! loading", screen);
         }
 
         [Fact]
@@ -196,7 +261,13 @@ namespace DralaNor.Tests
 
             var screen = app.Run("tap Confirmació de la cita");
             Assert.Contains("=== ImmediateAppointmentsPage", screen);
-            screen = app.Run("tap " + No(screen, @"button ""Confirmar la cita"""));
+            var checkIn = "tap " + No(screen, @"button ""Confirmar la cita""");
+            // Without network nothing is checked in.
+            app.Network(false);
+            Assert.DoesNotContain("! error", app.Run(checkIn));
+            Assert.NotEqual("CONFIRMED", a4.State);
+            app.Network(true);
+            screen = app.Run(checkIn);
 
             Assert.Equal("CONFIRMED", a4.State);
             Assert.NotNull(a4.Ticket);

@@ -46,10 +46,11 @@ namespace DralaNor.Tests
             Assert.Contains("[2] item \"Nou horari\"", screen);
             Assert.Contains("[4] item \"Anna Puig Soler | Cita programada\"", screen);
 
-            app.Run("tap 4");
+            // An appointment's notification opens the appointments.
+            Assert.Contains("=== AppointmentsPage", app.Run("tap 4"));
             Assert.DoesNotContain(app.Data.User("anna.puig@example.com").Notifications, n => n.IsUnread);
 
-            app.Run("back", "sleep", "pushtap id=N10 type=APPOINTMENT_NEW id_patient=P1 id_appointment=A3 title=Cita message=\"Teniu una nova cita.\"");
+            app.Run("back", "back", "sleep", "pushtap id=N10 type=APPOINTMENT_NEW id_patient=P1 id_appointment=A3 title=Cita message=\"Teniu una nova cita.\"");
             Assert.Contains("=== LockScreenPage", app.Run("resume"));
             screen = app.Run("type 1 1234", "tap OK");
             Assert.Contains("snackbar \"Teniu una nova cita.\"", screen);
@@ -73,6 +74,15 @@ namespace DralaNor.Tests
 
             Assert.Contains("=== MySpacePage \"Inici\"", screen);
             Assert.Equal("ca_ES", (string)app.Data.User("anna.puig@example.com").User["Locale"]);
+
+            // Without network only the phone's language changes.
+            app.Network(false);
+            screen = app.Run("tap 1", "tap Configuració", "toggle 3", "tap Desar");
+            Assert.Contains("=== MySpacePage \"Inicio\"", screen);
+            Assert.DoesNotContain("! error", screen);
+            Assert.Equal("ca_ES", (string)app.Data.User("anna.puig@example.com").User["Locale"]);
+            app.Network(true);
+            app.Run("tap 1", "tap Configuración", "toggle 2", "tap Guardar");
 
             var topics = Assert.Single(app.Data.Devices.Values).Topics;
             var on = app.Run("tap 1", "tap Configuració").Contains("[5] switch on");
@@ -101,6 +111,20 @@ namespace DralaNor.Tests
             Assert.Null(app.Data.User("anna.puig@example.com"));
             Assert.Equal(new Message("unsubscribe", "anna.puig@example.com", "Canvio de ciutat."), Assert.Single(app.Data.Messages));
             Assert.Empty(app.Data.Tokens);
+        }
+
+        [Fact]
+        public void J25_WithoutNetworkNothingIsUnsubscribed()
+        {
+            using var app = new AppSession();
+            app.SignIn();
+            app.Run("tap 1", "tap Donar-se de baixa", "type 2 anna.puig@example.com");
+
+            app.Network(false);
+            var screen = app.Run("tap 4", "tap 1");
+
+            Assert.DoesNotContain("! error", screen);
+            Assert.NotNull(app.Data.User("anna.puig@example.com"));
         }
 
         [Fact]
