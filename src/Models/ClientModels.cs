@@ -668,9 +668,9 @@ namespace DralaNor.Models
             {
                 if (!Available) return "";
 
-                DateTime cz = DateTime.Parse(LastUpdate);
+                DateTime lastUpdate = DateTime.Parse(LastUpdate);
 
-                return "Darrera actualització: " + cz.ToString("dd/MM/yyyy") + " a les " + cz.ToString("HH:mm") + "h";
+                return "Darrera actualització: " + lastUpdate.ToString("dd/MM/yyyy") + " a les " + lastUpdate.ToString("HH:mm") + "h";
             }
             set { }
         }

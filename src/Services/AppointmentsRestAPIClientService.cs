@@ -92,7 +92,7 @@ namespace DralaNor.Services
 
         public async void OpenJustificationFile(string uuid, string proofUUID)
         {
-            using HttpClient handler = new HttpClient(new HttpClientHandler
+            using HttpClient httpClient = new HttpClient(new HttpClientHandler
             {
                 AllowAutoRedirect = false
             });
@@ -100,7 +100,7 @@ namespace DralaNor.Services
             System.IO.Stream stream;
             try
             {
-                stream = await handler.GetStreamAsync(APIUrl() + "/appointment/justification/" + uuid + "/" + proofUUID);
+                stream = await httpClient.GetStreamAsync(APIUrl() + "/appointment/justification/" + uuid + "/" + proofUUID);
             }
             catch (Exception)
             {

@@ -32,18 +32,18 @@ namespace DralaNor.Services
 
         public ELNELOR_Hospital LoadLocalData()
         {
-            var stream = String.Empty;
+            var jsonString = String.Empty;
 
             // first try secureStorage, otherwise use the resource file
             if (secureStorage.HasKey(FileName, true)) {
-                stream = secureStorage.GetValue(FileName, true);
+                jsonString = secureStorage.GetValue(FileName, true);
             }
             else {
                 using var reader = new StreamReader(typeof(HospitalPersistentDataStore).GetTypeInfo().Assembly.GetManifestResourceStream("DralaNor.Resources." + FileName));
-                stream = reader.ReadToEnd();
+                jsonString = reader.ReadToEnd();
             }
             
-            ELNELOR_Hospital hospital = JsonConvert.DeserializeObject<ELNELOR_Hospital>(stream);
+            ELNELOR_Hospital hospital = JsonConvert.DeserializeObject<ELNELOR_Hospital>(jsonString);
             hospital.ImageView = ImageSource.FromStream(() => new MemoryStream(Convert.FromBase64String(hospital.Image)));
 
 

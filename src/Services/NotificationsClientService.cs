@@ -89,7 +89,7 @@ namespace DralaNor.Services
 
             // Only notifications from the last 7 days are kept, plus older ones that are still
             // unread; for example, a read notification 8 days old is left out.
-            List<Notification> _notifications = notifications.Where(notification => notification.Timestamp >= DateTime.Now.AddDays(-7) || notification.IsUnread).ToList();
+            List<Notification> recentNotifications = notifications.Where(notification => notification.Timestamp >= DateTime.Now.AddDays(-7) || notification.IsUnread).ToList();
 
 
             UnreadLocalNotificationsCount = NotificationsDataStore.GetUnreadNotificationsCount();
@@ -98,7 +98,7 @@ namespace DralaNor.Services
             // The icon badge gets the sum as a string; with 3 server and 2 local unread it sends
             // "5".
             MessagingCenter.Instance.Send<NotificationsClientService, string>(this, "UpdateApplicationIconBadgeNumber", (UnreadServerNotificationsCount + UnreadLocalNotificationsCount).ToString());
-            return _notifications; 
+            return recentNotifications;
         }
 
 
@@ -643,8 +643,8 @@ namespace DralaNor.Services
             {
                 // The badge is hidden, with transparent colors, when there are no unread server
                 // notifications, even if local ones are unread.
-                var badgeBackgroundColor = UnreadServerNotificationsCount.ToString() == "0" ? Brush.Transparent.Color : Brush.Red.Color;
-                var badgeTextColor = UnreadServerNotificationsCount.ToString() == "0" ? Brush.Transparent.Color : Brush.White.Color;
+                var badgeBackgroundColor = UnreadServerNotificationsCount == 0 ? Brush.Transparent.Color : Brush.Red.Color;
+                var badgeTextColor = UnreadServerNotificationsCount == 0 ? Brush.Transparent.Color : Brush.White.Color;
 
                 
                 DependencyService.Get<IToolbarItemBadgeService>().SetBadge(page,

@@ -54,12 +54,11 @@ namespace DralaNor.Services
                 Patient selectedPatient = response.Patients.FirstOrDefault(s => s.IsSelected);
                 if (selectedPatient != null)
                 {
-                    SecureStorageService _secureStorage;
-                    _secureStorage = DependencyService.Get<SecureStorageService>();
+                    SecureStorageService secureStorage = DependencyService.Get<SecureStorageService>();
                     // The selected patient is serialised into secure storage under
                     // "active_patient". A later call with no selected patient leaves the previous
                     // value in place.
-                    _secureStorage.SetValue("active_patient", JsonConvert.SerializeObject(selectedPatient));
+                    secureStorage.SetValue("active_patient", JsonConvert.SerializeObject(selectedPatient));
                 }
                 return response;
             }
@@ -137,13 +136,12 @@ namespace DralaNor.Services
             });
 
             // Authorization
-            SecureStorageService _secureStorage;
-            _secureStorage = DependencyService.Get<SecureStorageService>();
+            SecureStorageService secureStorage = DependencyService.Get<SecureStorageService>();
             // Without a stored "jwt" the request goes out unauthenticated and normally comes back
             // as a non-OK status.
-            if (_secureStorage.HasKey("jwt"))
+            if (secureStorage.HasKey("jwt"))
             {
-                httpClient.SetBearerToken(_secureStorage.GetValue("jwt"));
+                httpClient.SetBearerToken(secureStorage.GetValue("jwt"));
             }
 
             // The uuid is inserted here without URL encoding, unlike OpenDiagnosticTest, so it
@@ -213,11 +211,10 @@ namespace DralaNor.Services
             });
 
             // Authorization
-            SecureStorageService _secureStorage;
-            _secureStorage = DependencyService.Get<SecureStorageService>();
-            if (_secureStorage.HasKey("jwt"))
+            SecureStorageService secureStorage = DependencyService.Get<SecureStorageService>();
+            if (secureStorage.HasKey("jwt"))
             {
-                httpClient.SetBearerToken(_secureStorage.GetValue("jwt"));
+                httpClient.SetBearerToken(secureStorage.GetValue("jwt"));
             }
 
             HttpResponseMessage responseMessage;

@@ -46,10 +46,6 @@ namespace DralaNor.Services
             // The raw HTTP response is returned so callers can check the status code themselves.
             var responseMessage = await RecoverPassword(requestJson);
 
-            // This check returns the same value as the line that follows it.
-            if (responseMessage == null)
-                return null;
-
             return responseMessage;
         }
 

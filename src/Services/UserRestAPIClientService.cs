@@ -68,8 +68,8 @@ namespace DralaNor.Services
             if (contentResponse == null)
                 return null;
 
-            UserResponse selPatient = JsonConvert.DeserializeObject<UserResponse>(contentResponse);
-            return selPatient;
+            UserResponse userResponse = JsonConvert.DeserializeObject<UserResponse>(contentResponse);
+            return userResponse;
         }
 
         public async Task<DefaultResponse> Unsubscribe(UnsubscribeUser unsubscription)
@@ -83,8 +83,8 @@ namespace DralaNor.Services
             if (contentResponse == null)
                 return null;
 
-            DefaultResponse selPatient = JsonConvert.DeserializeObject<DefaultResponse>(contentResponse);
-            return selPatient;
+            DefaultResponse defaultResponse = JsonConvert.DeserializeObject<DefaultResponse>(contentResponse);
+            return defaultResponse;
         }
 
     }

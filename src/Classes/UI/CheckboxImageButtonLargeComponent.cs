@@ -42,7 +42,7 @@ namespace DralaNor.Classes.UI
             {
                 GroupId = buttonIndex,
                 Subscribe = !IsChecked,
-                ConfirmationCallback = new EventHandler((s, userResponse) =>
+                ConfirmationCallback = (s, userResponse) =>
                 {
                     // This cast fails for any EventArgs that is not a
                     // ChangeGroupSubscriptionConfirmationEventArgs.
@@ -53,7 +53,7 @@ namespace DralaNor.Classes.UI
                         IsChecked = !IsChecked;
                         ReloadSubscriptionButtonImage();
                     }
-                })
+                }
             };
             // With no subscriber the callback is never called and the tile stays as it was.
             onCheckboxChanged?.Invoke(this, args);

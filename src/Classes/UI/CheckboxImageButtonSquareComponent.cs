@@ -40,7 +40,7 @@ namespace DralaNor.Classes.UI
             {
                 GroupId = buttonIndex,
                 Subscribe = !IsChecked,
-                ConfirmationCallback = new EventHandler((s, userResponse) =>
+                ConfirmationCallback = (s, userResponse) =>
                 {
                     // Requires ChangeGroupSubscriptionConfirmationEventArgs; any other argument
                     // type throws here.
@@ -49,7 +49,7 @@ namespace DralaNor.Classes.UI
                         IsChecked = !IsChecked;
                         ReloadSubscriptionButtonImage();
                     }
-                })
+                }
             };
             // With no handler attached the request is dropped and the icon keeps its current
             // state.

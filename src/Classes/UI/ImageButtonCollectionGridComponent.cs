@@ -68,7 +68,6 @@ namespace DralaNor.Classes.UI
             }
 
             int x = 0;
-            x = 0;
             foreach (ImageButtonComponent imb in buttons)
             {
                 groupGrid.Add(imb, x % 2, x / 2);

@@ -46,7 +46,7 @@ namespace DralaNor.Classes.UI
             AbsoluteLayout.SetLayoutBounds(groupStack, new Rect(0, 0, 1, 1));
             // Only width is proportional, so the height of 1 is taken as an absolute value inside
             // an AbsoluteLayout.
-            AbsoluteLayout.SetLayoutFlags(groupStack, AbsoluteLayoutFlags.WidthProportional); ;
+            AbsoluteLayout.SetLayoutFlags(groupStack, AbsoluteLayoutFlags.WidthProportional);
 
 			groupStack.BackgroundColor = Color.FromArgb("#e5f3fd");
 
@@ -58,11 +58,9 @@ namespace DralaNor.Classes.UI
             // every render.
             CreateEmptyStack();
 
-            int x = 0;
             foreach (ImageButtonComponent imb in buttons)
             {
                 groupStack.Children.Add(imb);
-                x++;
             }
 
             Content = groupStack;

@@ -382,13 +382,13 @@ public partial class LargeMultiLineButtonComponent : ContentView
         MainContainer.Children.Add(frame);
 
         var tap = new TapGestureRecognizer();
-        tap.Tapped += cka;
+        tap.Tapped += MainButtonTapped;
         MainContainer.GestureRecognizers.Add(tap);
         Content = MainContainer;
     }
 
     // Event handler that forwards to OnClicked.
-    private void cka(object sender, EventArgs e)
+    private void MainButtonTapped(object sender, EventArgs e)
     {
         // Kept as a thin forwarder so wired-up tap events and direct calls share the single code
         // path in OnClicked.

@@ -260,7 +260,7 @@ public partial class MultiLineButtonComponent : ContentView
         if (_buttonWidth > 0)
             frame.WidthRequest = _buttonWidth;
         var tap = new TapGestureRecognizer();
-        tap.Tapped += ckb;
+        tap.Tapped += MainButtonTapped;
         frame.GestureRecognizers.Add(tap);
 
         MainContainer = new AbsoluteLayout { HeightRequest = _buttonHeight };
@@ -276,7 +276,7 @@ public partial class MultiLineButtonComponent : ContentView
     /// This forwards a tap to OnClicked, which means only OnClicked decides whether the event is
     /// raised. The sender and event args are not used.
     /// </summary>
-    private void ckb(object sender, EventArgs e)
+    private void MainButtonTapped(object sender, EventArgs e)
     {
         this.OnClicked();
     }

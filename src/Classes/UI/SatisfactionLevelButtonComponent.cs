@@ -15,8 +15,7 @@ namespace DralaNor.Classes.UI
         #region atributs
 
         /// <summary>
-        /// Both handlers are private and nothing shown assigns them, so a click only reports when
-        /// both have been set elsewhere in the class.
+        /// Both handlers come from the constructor; a click reports only when both are set.
         /// </summary>
         private event EventHandler onTabSelected;
         private event EventHandler onHighlightTab;

@@ -91,7 +91,7 @@ namespace DralaNor.Classes.UI
             groupGrid.Margin = new Thickness(0);
             groupGrid.HorizontalOptions = LayoutOptions.Fill;
             groupGrid.VerticalOptions = LayoutOptions.Start;
-            AbsoluteLayout.SetLayoutBounds(groupGrid, new Rect(0, 00, 1, buttonWidth));
+            AbsoluteLayout.SetLayoutBounds(groupGrid, new Rect(0, 0, 1, buttonWidth));
             AbsoluteLayout.SetLayoutFlags(groupGrid, Microsoft.Maui.Layouts.AbsoluteLayoutFlags.WidthProportional);
             groupGrid.BackgroundColor = Colors.Transparent;
             groupGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });

@@ -39,8 +39,6 @@ namespace DralaNor.Classes.UI;
                     var IsSelected = ((Section)item).IsSelected;
                     var IsRoot = ((Section)item).IsRoot;
                     var IsRestricted = ((Section)item).IsRestricted;
-                    string BadgeValue = ((Section)item).BadgeValue.ToString();
-                    var SectionId = ((Section)item).Id;
 
                     Color backgroundColor = IsSelected ? Colors.LightGray : Colors.White;
                     Color dividerColor = Color.FromHex("#FFFFFF");

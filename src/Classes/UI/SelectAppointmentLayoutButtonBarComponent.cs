@@ -135,7 +135,7 @@ namespace DralaNor.Classes.UI
             container.HorizontalOptions = LayoutOptions.Fill;
             container.VerticalOptions = LayoutOptions.Fill;
             // Width follows the parent (proportional flag); the height stays a fixed 50 units.
-            AbsoluteLayout.SetLayoutBounds(container, new Rect(0, 00, 1, 50));
+            AbsoluteLayout.SetLayoutBounds(container, new Rect(0, 0, 1, 50));
             AbsoluteLayout.SetLayoutFlags(container, Microsoft.Maui.Layouts.AbsoluteLayoutFlags.WidthProportional);
             container.BackgroundColor = Color.FromArgb("#e5f3fd");
         }

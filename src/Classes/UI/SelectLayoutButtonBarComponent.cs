@@ -134,7 +134,7 @@ namespace DralaNor.Classes.UI
             container.Margin = new Thickness(0);
             container.HorizontalOptions = LayoutOptions.Fill;
             container.VerticalOptions = LayoutOptions.Fill;
-            AbsoluteLayout.SetLayoutBounds(container, new Rect(0, 00, 1, 50));
+            AbsoluteLayout.SetLayoutBounds(container, new Rect(0, 0, 1, 50));
             AbsoluteLayout.SetLayoutFlags(container, Microsoft.Maui.Layouts.AbsoluteLayoutFlags.WidthProportional);
             container.BackgroundColor = Color.FromArgb("#e5f3fd");
 

@@ -66,8 +66,8 @@ public class ToogleButtonComponent : Microsoft.Maui.Controls.ContentView
 
         layout.Children.Add(Button);
 
-        base.Content = layout;
-        base.Content.Margin = 0;
+        Content = layout;
+        Content.Margin = 0;
     }
 
     private void OnButtonClicked(object sender, EventArgs e)
