@@ -604,7 +604,7 @@ public class ScheduleAppointmentViewModel : BaseViewModel, IAlertByVM, IConfirmB
 
     private string unlockGapsCode { get; set; }
 
-    public ScheduleAppointmentViewModel(ScheduleAppointmentPage page, Appointment a)
+    public ScheduleAppointmentViewModel(ScheduleAppointmentPage page, Appointment sourceAppointment)
     {
         isEdit = false;
         reused = false;
@@ -615,24 +615,24 @@ public class ScheduleAppointmentViewModel : BaseViewModel, IAlertByVM, IConfirmB
         // The passed appointment is copied field by field into appointmentToEdit, whose values are
         // consumed (nulled) as each list is restored, so later reloads use the user's live
         // choices.
-        if (a != null)
+        if (sourceAppointment != null)
         {
             reused = true;
-            appointmentToEdit.UUID = a.UUID;
-            appointmentToEdit.Type = a.Type;
-            appointmentToEdit.InsuranceCode = a.InsuranceCode;
+            appointmentToEdit.UUID = sourceAppointment.UUID;
+            appointmentToEdit.Type = sourceAppointment.Type;
+            appointmentToEdit.InsuranceCode = sourceAppointment.InsuranceCode;
 
-            appointmentToEdit.Gap.SpecialtyCode = a.Gap.SpecialtyCode;
-            appointmentToEdit.Gap.DoctorCode = a.Gap.DoctorCode;
-            appointmentToEdit.Gap.ServiceCode = a.Gap.ServiceCode;
-            appointmentToEdit.Gap.ServiceName = a.Gap.ServiceName;
-            appointmentToEdit.Gap.TeamCode = a.Gap.TeamCode;
-            appointmentToEdit.Gap.UUID = a.Gap.UUID;
-            appointmentToEdit.Gap.Date = a.Gap.Date;
+            appointmentToEdit.Gap.SpecialtyCode = sourceAppointment.Gap.SpecialtyCode;
+            appointmentToEdit.Gap.DoctorCode = sourceAppointment.Gap.DoctorCode;
+            appointmentToEdit.Gap.ServiceCode = sourceAppointment.Gap.ServiceCode;
+            appointmentToEdit.Gap.ServiceName = sourceAppointment.Gap.ServiceName;
+            appointmentToEdit.Gap.TeamCode = sourceAppointment.Gap.TeamCode;
+            appointmentToEdit.Gap.UUID = sourceAppointment.Gap.UUID;
+            appointmentToEdit.Gap.Date = sourceAppointment.Gap.Date;
 
             // With a UUID the save is a reschedule of that appointment; without one it is a reuse
             // that books a new appointment.
-            isEdit = a.UUID != null;
+            isEdit = sourceAppointment.UUID != null;
         }
 
         // Look for the data of the user. It is setted as nullable because if the user is not logged, the appointment data will be null

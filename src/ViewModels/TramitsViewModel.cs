@@ -93,31 +93,31 @@ public class TramitsViewModel : BaseViewModel
     /// </summary>
     public async Task LoadMenuOptions()
     {
-        MenuOptionCell[] row = new MenuOptionCell[9];
+        MenuOptionCell[] newCells = new MenuOptionCell[9];
         int rowIndex = 1, colIndex = 0, validCellIndex = 0;
         // Reads all nine cells; slots 4 to 8 stay null unless they were set somewhere else.
-        for (var i = 0; i < row.Length; i++)
+        for (var i = 0; i < newCells.Length; i++)
         {
-            row[i] = Cells[i];
-            if (row[i] == null)
+            newCells[i] = Cells[i];
+            if (newCells[i] == null)
                 continue;
-            if (row[i].IsVisible)
+            if (newCells[i].IsVisible)
             {
                 colIndex = validCellIndex % 2;
-                row[i].Col = colIndex;
-                row[i].Row = rowIndex;
+                newCells[i].Col = colIndex;
+                newCells[i].Row = rowIndex;
                 if (colIndex == 1)
                     rowIndex++;
                 validCellIndex++;
             }
             else
             {
-                row[i].Col = 0;
-                row[i].Row = 1;
+                newCells[i].Col = 0;
+                newCells[i].Row = 1;
             }
         }
 
-        Cells = row;
+        Cells = newCells;
         MessagingCenter.Instance.Send(this, "ReloadSideMenu");
     }
 
