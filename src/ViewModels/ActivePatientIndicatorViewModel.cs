@@ -35,7 +35,7 @@ public class ActivePatientIndicatorViewModel : BaseViewModel
 		}
 		set
 		{
-			SetProperty(ref _onChangeActivePatient, value, "OnChangeActivePatient");
+			SetProperty(ref _onChangeActivePatient, value);
 		}
 	}
 
@@ -47,7 +47,7 @@ public class ActivePatientIndicatorViewModel : BaseViewModel
 		}
 		set
 		{
-			SetProperty(ref _page, value, "Page");
+			SetProperty(ref _page, value);
 		}
 	}
 
@@ -59,7 +59,7 @@ public class ActivePatientIndicatorViewModel : BaseViewModel
 		}
 		set
 		{
-			SetProperty(ref _showSwitchPatientButton, value, "ShowSwitchPatientButton");
+			SetProperty(ref _showSwitchPatientButton, value);
 		}
 	}
 
@@ -71,7 +71,7 @@ public class ActivePatientIndicatorViewModel : BaseViewModel
 		}
 		set
 		{
-			SetProperty(ref _activePatient, value, "ActivePatient");
+			SetProperty(ref _activePatient, value);
 		}
 	}
 
@@ -83,7 +83,7 @@ public class ActivePatientIndicatorViewModel : BaseViewModel
 		}
 		set
 		{
-			SetProperty(ref _hasMultiplePatients, value, "HasMultiplePatients");
+			SetProperty(ref _hasMultiplePatients, value);
 		}
 	}
 
@@ -95,7 +95,7 @@ public class ActivePatientIndicatorViewModel : BaseViewModel
 		}
 		set
 		{
-			SetProperty(ref _patients, value, "Patients");
+			SetProperty(ref _patients, value);
 		}
 	}
 
@@ -108,7 +108,7 @@ public class ActivePatientIndicatorViewModel : BaseViewModel
 		LoadActivePatient();
 		HasMultiplePatients = false;
 		Patients = new ObservableCollection<Patient>();
-		LoadPatientsCommand = new Command(async delegate ()
+		LoadPatientsCommand = new Command(async () =>
 		{
 			await ExecuteLoadPatientsCommand();
 		});

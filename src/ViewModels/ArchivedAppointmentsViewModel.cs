@@ -42,7 +42,7 @@ public class ArchivedAppointmentsViewModel : BaseViewModel
 		}
 		set
 		{
-			SetProperty(ref _appointmentsObs, value, "AppointmentsObs");
+			SetProperty(ref _appointmentsObs, value);
 		}
 	}
 
@@ -56,7 +56,7 @@ public class ArchivedAppointmentsViewModel : BaseViewModel
 		}
 		set
 		{
-			SetProperty(ref _monthText, value, "MonthText");
+			SetProperty(ref _monthText, value);
 		}
 	}
 
@@ -68,7 +68,7 @@ public class ArchivedAppointmentsViewModel : BaseViewModel
 		}
 		set
 		{
-			SetProperty(ref _year, value, "Year");
+			SetProperty(ref _year, value);
 		}
 	}
 
@@ -77,7 +77,7 @@ public class ArchivedAppointmentsViewModel : BaseViewModel
 		ViewDelegate = viewDelegate;
 		PatientId = patientId;
 		AppointmentsObs = new ObservableCollection<Appointment>();
-		LoadAppointmentsCommand = new Command(async delegate ()
+		LoadAppointmentsCommand = new Command(async () =>
 		{
 			await ExecuteLoadAppointmentsCommand();
 		});
@@ -107,9 +107,9 @@ public class ArchivedAppointmentsViewModel : BaseViewModel
 					return;
 				}
 				// A null list from the server becomes empty so the filter never runs on null.
-				List<Appointment> list = (Appointments = appointmentsResponse.Appointments ?? new List<Appointment>());
+				Appointments = appointmentsResponse.Appointments ?? new List<Appointment>();
 				AppointmentsObs.Clear();
-				foreach (Appointment item in list)
+				foreach (Appointment item in Appointments)
 				{
 					// Everything from this endpoint is marked past, whatever the server sent.
 					item.IsUpcoming = false;
@@ -130,7 +130,7 @@ public class ArchivedAppointmentsViewModel : BaseViewModel
 	{
 		// A new collection is assigned rather than cleared, so the full list in Appointments stays
 		// unchanged for the next search.
-		AppointmentsObs = new ObservableCollection<Appointment>(Appointments.FindAll((Appointment x) => (!string.IsNullOrEmpty(x.Gap.SpecialtyName) && x.Gap.SpecialtyName.ToLower().Contains(searchArchivedAppointments.ToLower())) || (!string.IsNullOrEmpty(x.Gap.DoctorName) && x.Gap.DoctorName.ToLower().Contains(searchArchivedAppointments.ToLower())) || (!string.IsNullOrEmpty(x.Gap.DateString) && x.Gap.DateString.ToLower().Contains(searchArchivedAppointments.ToLower()))));
+		AppointmentsObs = new ObservableCollection<Appointment>(Appointments.FindAll(x => (!string.IsNullOrEmpty(x.Gap.SpecialtyName) && x.Gap.SpecialtyName.ToLower().Contains(searchArchivedAppointments.ToLower())) || (!string.IsNullOrEmpty(x.Gap.DoctorName) && x.Gap.DoctorName.ToLower().Contains(searchArchivedAppointments.ToLower())) || (!string.IsNullOrEmpty(x.Gap.DateString) && x.Gap.DateString.ToLower().Contains(searchArchivedAppointments.ToLower()))));
 		OnPropertyChanged("AppointmentsObs");
 	}
 

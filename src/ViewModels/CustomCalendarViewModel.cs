@@ -116,7 +116,7 @@ namespace DralaNor.ViewModels
                     }
                 }
 
-                day.IsInvalid = day.IsCurrentMonth ? true : false;
+                day.IsInvalid = day.IsCurrentMonth;
 
             }
 

@@ -79,7 +79,7 @@ namespace DralaNor.ViewModels
                 } else {
                     await ExecuteLoadNotificationsCommand();
                 }
-            }, null);
+            });
 
             // Same self-unsubscribing pattern as the reload subscription, but for
             // "RedrawNotificationsList".
@@ -91,7 +91,7 @@ namespace DralaNor.ViewModels
                 } else {
                     await ExecuteRedrawNotificationsCommand();
                 }
-            }, null);
+            });
         }
 
         /// <summary>

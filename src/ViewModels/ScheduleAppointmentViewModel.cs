@@ -1293,7 +1293,7 @@ public class ScheduleAppointmentViewModel : BaseViewModel, IAlertByVM, IConfirmB
                 {
                     await contentPage.getScrollView().ScrollToAsync(contentPage.getSubmitButton().X, 190, false);
                 });
-            }, null, 100, -1);
+            }, null, 100, Timeout.Infinite);
         }
     }
 
@@ -1476,7 +1476,7 @@ public class ScheduleAppointmentViewModel : BaseViewModel, IAlertByVM, IConfirmB
     private async void unlockGaps(Boolean userLoggedIn)
     {
         // async void and not awaited: a failure is neither reported nor retried.
-        var response = await DependencyService.Get<CatalogRestAPIClientService>().UnlockGaps(unlockGapsCode, userLoggedIn);
+        await DependencyService.Get<CatalogRestAPIClientService>().UnlockGaps(unlockGapsCode, userLoggedIn);
     }
 
     /// <summary>
@@ -1655,7 +1655,7 @@ public class ScheduleAppointmentViewModel : BaseViewModel, IAlertByVM, IConfirmB
     /// </summary>
     internal async Task showPopUpCancelSuccessful()
     {
-        PopUpPage popup = new PopUpPage(false, Translations.Translations.AppointmentCanceled, Translations.Translations.AppointmentCanceledSuccessfully, null);
+        PopUpPage popup = new PopUpPage(false, Translations.Translations.AppointmentCanceled, Translations.Translations.AppointmentCanceledSuccessfully);
 
         popup.Disappearing += PopUp_Disappearing;
 

@@ -97,9 +97,8 @@ public class SetupPINViewModel : BaseViewModel
         }
         else
         {
-            int number;
             // int.TryParse also accepts a leading sign, so "-123" gets through this check.
-            if (!int.TryParse(PIN, out number))
+            if (!int.TryParse(PIN, out _))
             {
                 ErrorMsg = Translations.Translations.ErrorNumericValuePIN;
                 isValid = false;

@@ -110,7 +110,7 @@ public class SignInViewModel : BaseViewModel, IAlertByVM
                 ViewDelegate.IsValidatingCredentials = false;
                 if (checkResponse == null)
                 {
-                    Dialog.Alert(Translations.Translations.CannotDoOperationTryAgainLater, null, null);
+                    Dialog.Alert(Translations.Translations.CannotDoOperationTryAgainLater);
                 }
                 else if (!checkResponse.Valid || checkResponse.Message == "not_found" || checkResponse.Message == "email_not_valid")
                 {
@@ -155,18 +155,18 @@ public class SignInViewModel : BaseViewModel, IAlertByVM
                 ViewDelegate.IsValidatingCredentials = false;
                 if (authResponse == null)
                 {
-                    Dialog.Alert(Translations.Translations.CannotDoOperationTryAgainLater, null, null);
+                    Dialog.Alert(Translations.Translations.CannotDoOperationTryAgainLater);
                 }
                 else if (!authResponse.Valid)
                 {
-                    Dialog.Alert("Usuari o contrasenya incorrectes.", null, null);
+                    Dialog.Alert("Usuari o contrasenya incorrectes.");
                 }
                 else
                 {
                     SecureStorageService secureStorage = DependencyService.Get<SecureStorageService>(); 
                     // bool.Parse throws if the stored value is not "True" or "False".
                     if (secureStorage.HasKey("MustChangePassword") && bool.Parse(secureStorage.GetValue("MustChangePassword")))
-                        Dialog.Alert(Translations.Translations.WeEncourageYouToChangeYourPassword, null, null);
+                        Dialog.Alert(Translations.Translations.WeEncourageYouToChangeYourPassword);
                     // The PIN setup view opens after a valid login, whether or not the
                     // change-password alert was shown.
                     _delegate.ShowSetupPINView();

@@ -97,11 +97,11 @@ public class SignUpViewModel : BaseViewModel, IAlertByVM, IConfirmByVM
 	public SignUpViewModel()
 	{
 		emptyFieldsDetected = false;
-		SignUpCommand = new Command(delegate ()
+		SignUpCommand = new Command(() =>
 		{
 			ExecuteSignUpCommand();
 		});
-		ClosePopUpCommand = new Command(delegate ()
+		ClosePopUpCommand = new Command(() =>
 		{
 			emptyFieldsDetected = false;
 			OnPropertyChanged("emptyFieldsDetected");
@@ -329,7 +329,7 @@ public class SignUpViewModel : BaseViewModel, IAlertByVM, IConfirmByVM
 	/// with the loading dialog shown, and the page's IsCheckingUser flag is reset on every path
 	/// that does not throw.
 	/// </summary>
-	public Command CheckUser => new Command<SignUpPage>(async delegate(SignUpPage _delegate)
+	public Command CheckUser => new Command<SignUpPage>(async (SignUpPage _delegate) =>
 	{
 		Dialog.ShowLoading(Translations.Translations.Loading);
 		CheckUserRequest checkRequest = new CheckUserRequest();

@@ -57,11 +57,11 @@ public class UpcomingAppointmentsViewModel : BaseViewModel
             string errorMessage = "No s'han pogut carregar les properes cites, provi-ho més tard.";
             if (response == null)
             {
-                Dialog.Alert(errorMessage, null, null);
+                Dialog.Alert(errorMessage);
             }
             else if (!response.Valid)
             {
-                Dialog.Alert(errorMessage, null, null);
+                Dialog.Alert(errorMessage);
             }
             else
             {

@@ -103,7 +103,7 @@ namespace DralaNor.ViewModels.MySpace
                 // The collection is replaced on the main thread because it is bound to the UI.
                 MainThread.BeginInvokeOnMainThread(() =>
                 {
-                    appointments = new ObservableCollection<Appointment>(appointmentsResponse.Appointments.ToList<Appointment>());
+                    appointments = new ObservableCollection<Appointment>(appointmentsResponse.Appointments.ToList());
                     OnPropertyChanged("appointments");
                 });
             } catch (Exception) {
@@ -125,11 +125,11 @@ namespace DralaNor.ViewModels.MySpace
 
             if (ret?.Valid == true) {
                 // The confirmed item is found by UUID and replaced with the server's copy.
-                int index = appointments.ToList<Appointment>().FindIndex(x => x.UUID == appointment.UUID);
+                int index = appointments.ToList().FindIndex(x => x.UUID == appointment.UUID);
                 appointments[index] = ret.Appointment;
 
                 // simulem un refresh... per forçar un redibuixat d'aquell element
-                ObservableCollection<Appointment> newArray = new ObservableCollection<Appointment>(appointments.ToList<Appointment>());
+                ObservableCollection<Appointment> newArray = new ObservableCollection<Appointment>(appointments.ToList());
                 // Assigning null and then a copy forces the list to redraw the changed row.
                 appointments = null; // to notify new elements
                 OnPropertyChanged("appointments");

@@ -81,7 +81,7 @@ namespace DralaNor.ViewModels.MySpace
             if (OriginalUser.Phones.Count > 1) { OriginalUser.Phones.Reverse(); }
             else { OriginalUser.Phones.Add(new Phone { Type = "LANDLINE", Number = "" }); }
             Username = userResponse.user.FullName;
-            if(OriginalUser.Insured != null && OriginalUser.Insured.Insurance != null && OriginalUser.Insured.Insurance != null)
+            if(OriginalUser.Insured != null && OriginalUser.Insured.Insurance != null)
             {
                 // If the catalogue did not load or lacks the code, the user's own insurance is kept.
                 OriginalUser.Insured.Insurance = Insurances?.FirstOrDefault(x => x.Code == OriginalUser.Insured.Insurance.Code) ?? OriginalUser.Insured.Insurance;
@@ -120,9 +120,9 @@ namespace DralaNor.ViewModels.MySpace
 
                 UserDialogs.Instance.HideLoading();
                 if (response?.Valid == true)
-                    await Application.Current.MainPage.Navigation.PushModalAsync(new PopUpPage(false, Translations.Translations.PersonalDataChanged, Translations.Translations.PersonalDataModifiedSuccessfully, null));
+                    await Application.Current.MainPage.Navigation.PushModalAsync(new PopUpPage(false, Translations.Translations.PersonalDataChanged, Translations.Translations.PersonalDataModifiedSuccessfully));
                 else
-                    await Application.Current.MainPage.Navigation.PushModalAsync(new PopUpPage(true, errorTitle, Translations.Translations.CannotDoOperationTryAgainLater, null));
+                    await Application.Current.MainPage.Navigation.PushModalAsync(new PopUpPage(true, errorTitle, Translations.Translations.CannotDoOperationTryAgainLater));
                 await LoadUserInfo();
             }
         }

@@ -44,7 +44,7 @@ namespace DralaNor.ViewModels.MySpace
                 Translations.Translations.IfYouUnsubscribeYouWillLoseYourData, Translations.Translations.Unsubscribe,
                 Translations.Translations.Cancel, true , async () =>
              {
-                Acr.UserDialogs.UserDialogs.Instance.ShowLoading(Translations.Translations.Unsubscribing, null);
+                Acr.UserDialogs.UserDialogs.Instance.ShowLoading(Translations.Translations.Unsubscribing);
 
                 var user = await getUser();
                 // An invalid user response skips unsubscribing and logout entirely; only the
