@@ -1,9 +1,10 @@
+using DralaNor.Views.Shared;
 using Microsoft.Maui.Controls;
 using XCalendar.Maui.Views;
 
 namespace DralaNor.Views.MySpace
 {
-    public partial class ScheduleAppointmentPage : global::DralaNor.Views.Shared.ELNELORContentPage
+    public partial class ScheduleAppointmentPage : ELNELORContentPage
     {
         /// <summary>
         /// Builds the calendar's month header (the NavigationViewTemplate's content), bound as in

@@ -1,3 +1,4 @@
+#nullable disable
 using CommunityToolkit.Maui.Extensions;
 using DralaNor.Classes.Helpers;
 using DralaNor.Classes.UI.Calendar;
@@ -10,9 +11,21 @@ using System;
 using XCalendar.Core.Models;
 using Microsoft.Maui.Controls;
 using XCalendar.Core;
+using Acr.UserDialogs;
+using DralaNor.Dialogs;
+using DralaNor.Models.Work.Detecciones;
+using DralaNor.Models.Work.Individuals;
+using DralaNor.Models.Work.Tramites;
+using DralaNor.Models.XCalendar;
+using DralaNor.Popups;
+using DralaNor.Services.Appointments;
+using DralaNor.Utils;
+using DralaNor.ViewModels.Utils;
 
 namespace DralaNor.Views.MySpace;
 
+/* Page for scheduling appointments */
+[XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class ScheduleAppointmentPage : ELNELORContentPage
 {
     public ScheduleAppointmentPage()
