@@ -181,14 +181,12 @@ namespace DralaNor
             // repeated on every launch.
             if (!SecureStorage.HasKey("subscribed_to_news"))
             {
-                var task = NotificationsService.SubscribeDeviceToELNELORNews();
-                var awaitable = task.GetAwaiter();
+                _ = NotificationsService.SubscribeDeviceToELNELORNews();
             }
 
             if (!SecureStorage.HasKey("subscribed_to_events"))
             {
-                var task = NotificationsService.SubscribeDeviceToELNELOREvents();
-                var awaitable = task.GetAwaiter();
+                _ = NotificationsService.SubscribeDeviceToELNELOREvents();
             }
 
 
@@ -280,8 +278,8 @@ namespace DralaNor
                 // The short wait comes before the token renewal at startup. The root is then
                 // chosen from whether a stored PIN and main patient exist.
                 await Task.Delay(300);
-                AuthRestAPIClientService authService_ = DependencyService.Get<AuthRestAPIClientService>();
-                await authService_.RenewToken();
+                AuthRestAPIClientService authService = DependencyService.Get<AuthRestAPIClientService>();
+                await authService.RenewToken();
 
 
                 this.MainNavigation = new NavigationPage(new MySpacePage());
@@ -379,7 +377,7 @@ namespace DralaNor
 
             // A pending notification counts as restricted, so a private one can reach the lock
             // branch even when no restricted page is open.
-            bool currentNavigationStackHasRestrictedPages = (this.NotificationToBeOpened != null) ? true : this.CurrentNavigationStackHasRestrictedPages();
+            bool currentNavigationStackHasRestrictedPages = this.NotificationToBeOpened != null || this.CurrentNavigationStackHasRestrictedPages();
 
             // A public notification needs no unlock. The stack is popped to root first, so the
             // notification page opens on a known base.

@@ -1,9 +1,7 @@
 namespace DralaNor.Utils;
 using Microsoft.Maui.Controls;
 
-#pragma warning disable XC0022 // Do not use both 'XamlCompilationAttribute' and 'XamlProcessingAttribute'
 [XamlCompilation(XamlCompilationOptions.Compile)]
-#pragma warning restore XC0022 // Do not use both 'XamlCompilationAttribute' and 'XamlProcessingAttribute'
 public partial class TitleDescriptionConfirmPopUpView : ContentView
 {
 	public TitleDescriptionConfirmPopUpView()

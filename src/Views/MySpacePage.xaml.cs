@@ -35,7 +35,7 @@ namespace DralaNor.Views
 		/// Holds whichever view currently fills ContentContainer (sign-in, PIN entry or
 		/// TramitsView), so type checks on it tell which screen is active.
 		/// </summary>
-		private ContentView tramitsContainerView;
+		private ContentView currentContentView;
 		private bool UserIsLoggedIn;
 		private bool UserHadCreatedPIN;
 		private bool AppIsLocked;
@@ -56,9 +56,9 @@ namespace DralaNor.Views
 				_estatCitesInmediates = value;
 				// The status is pushed to the view only when the dashboard is showing; otherwise
 				// it is just stored until ShowTramits reassigns it.
-				if (tramitsContainerView?.GetType() == (typeof(TramitsView)))
+				if (currentContentView?.GetType() == (typeof(TramitsView)))
 				{
-					(tramitsContainerView as TramitsView).updateAssistanceStatus(value);
+					(currentContentView as TramitsView).updateAssistanceStatus(value);
 					OnPropertyChanged();
 				}
 			}
@@ -201,7 +201,7 @@ namespace DralaNor.Views
         /// </summary>
         public override bool ContentIsRestricted()
         {
-            return ContentContainer.Content == tramitsContainerView && tramitsContainerView.GetType().Name == typeof(TramitsView).Name;
+            return ContentContainer.Content == currentContentView && currentContentView.GetType().Name == typeof(TramitsView).Name;
         }
         private void OnChangeActivePatient(object sender, EventArgs args)
 		{
@@ -345,16 +345,16 @@ namespace DralaNor.Views
 
 		public void ShowSignIn()
 		{
-			this.tramitsContainerView = new SignInView(this);
+			this.currentContentView = new SignInView(this);
 			this.StackLayoutContainer.SetValue(AbsoluteLayout.LayoutBoundsProperty, new Rect(0, 0, 1, 1));
-			this.ContentContainer.Content = tramitsContainerView;
+			this.ContentContainer.Content = currentContentView;
 		}
 
 		public void ShowEnterPIN(string openAppointmentId = null)
 		{
-			this.tramitsContainerView = new SignInPINView(this, openAppointmentId);
+			this.currentContentView = new SignInPINView(this, openAppointmentId);
 			this.StackLayoutContainer.SetValue(AbsoluteLayout.LayoutBoundsProperty, new Rect(0, 0, 1, 1));
-			this.ContentContainer.Content = tramitsContainerView;
+			this.ContentContainer.Content = currentContentView;
 		}
 
 		public void ShowSetupPIN()
@@ -370,12 +370,12 @@ namespace DralaNor.Views
 			this.toolbarVisible = true;
 			NavigationPage.SetHasNavigationBar(this, true);
 
-			this.tramitsContainerView = new TramitsView(this);
+			this.currentContentView = new TramitsView(this);
 			// Reassigning to itself runs the setter, which pushes the stored status into the new
 			// TramitsView.
 			this.estatCitesInmediates = this.estatCitesInmediates;
 			this.StackLayoutContainer.SetValue(AbsoluteLayout.LayoutBoundsProperty, new Rect(0, 0, 1, 0.9));
-			this.ContentContainer.Content = tramitsContainerView;
+			this.ContentContainer.Content = currentContentView;
 
 			// The appointment page is pushed on top only when a notification or link passed an id.
 			if(openAppointmentId != null)

@@ -41,7 +41,6 @@ namespace DralaNor.Views
             // A session counts as active only when both the "pin" and "main_patient" keys are
             // stored.
             var isSessionActive = (secureStorageService.HasKey("pin", false) && secureStorageService.HasKey("main_patient", false));
-            var isLocked = secureStorageService.HasKey("locked", false) ? (secureStorageService.GetValue("locked", false) == "true") : false;
 
             NotificationExtended notification = (NotificationExtended)args.SelectedItem;
 
@@ -91,7 +90,7 @@ namespace DralaNor.Views
                     SectionId = SectionIdentificator.NONE,
                     IsCancelable = true,
                     AppointmentId = AppointmentId,
-                    OnUnlockCallback = new EventHandler<OnUnlockCallbackEventArgs>(OnUnlockCallbackEventHandler)
+                    OnUnlockCallback = OnUnlockCallbackEventHandler
                 };
 
                 // The lock screen carries the appointment id, so that screen opens the appointment

@@ -117,7 +117,7 @@ namespace DralaNor.Views.CurrentHospital
         public double DeviceWidth { get; set; }
         public bool menuToggled { get; set; }
 
-        private void apg(object sender, EventArgs args)
+        private void OnHtmlDescriptionNavigated(object sender, EventArgs args)
         {
             vm.ELNELOR_Hospital.DescriptionHTML.BindingContext = vm.ELNELOR_Hospital.DescriptionHTML.BindingContext;
         }

@@ -51,17 +51,17 @@ public partial class LegalNoticePage : ELNELORContentPage
         htmlDescription.SetBinding(HtmlWebViewSource.HtmlProperty, "HTMLDesc");
         htmlDescription.Source = vm.LegalNotice.DescriptionHTML;
 
-        htmlDescription.BindingContextChanged += new EventHandler((sender, args) =>
+        htmlDescription.BindingContextChanged += (sender, args) =>
         {
             vm.LegalNotice.DescriptionHTML.BindingContext = vm.LegalNotice.DescriptionHTML.BindingContext;
 
-        });
+        };
 
         // Without a stored "main_patient" key the toolbar is emptied, which removes the only
         // button that opens the side menu.
-        var DataMainPatient = DependencyService.Get<SecureStorageService>().HasKey("main_patient", false);
+        var hasMainPatient = DependencyService.Get<SecureStorageService>().HasKey("main_patient", false);
 
-        if (!DataMainPatient)
+        if (!hasMainPatient)
         {
             // The menu is still placed and wired below, but with no toolbar item nothing on this
             // page calls AnimateSideMenu.
@@ -76,7 +76,7 @@ public partial class LegalNoticePage : ELNELORContentPage
         // Initial state is Close
         menuToggled = false;
 
-        ((sideMenu.Children.First() as SideMenu)!).ParentPage = this;
+        (sideMenu.Children.First() as SideMenu).ParentPage = this;
 
     }
     public override async void AnimateSideMenu(object sender, EventArgs e)

@@ -267,10 +267,10 @@ namespace DralaNor.Views.MySpace
 
 			if (secureStorage.HasKey("pin") && secureStorage.HasKey("main_patient") && secureStorage.HasKey("active_patient"))
 			{
-				var mainPatient = await patientsApiService.GetActivePatient();
-				if (mainPatient != null)
+				var activePatient = await patientsApiService.GetActivePatient();
+				if (activePatient != null)
 				{
-					secureStorage.SetValue("active_patient", JsonConvert.SerializeObject(mainPatient));
+					secureStorage.SetValue("active_patient", JsonConvert.SerializeObject(activePatient));
 				}
 			}
 		}
@@ -287,7 +287,6 @@ namespace DralaNor.Views.MySpace
 			activeScheduleAppointmentPage = new ScheduleAppointmentPage(_appointment);
 			Device.BeginInvokeOnMainThread(async () =>
 			{
-				var currentPage = Application.Current.MainPage;
 				await Application.Current.MainPage.Navigation.PushAsync(activeScheduleAppointmentPage);
 				isEditingAppointment = false;
 			});

@@ -1,7 +1,7 @@
 namespace DralaNor.Views.MySpace
 {
-    [global::Microsoft.Maui.Controls.Xaml.XamlCompilationAttribute(global::Microsoft.Maui.Controls.Xaml.XamlCompilationOptions.Compile)]
-    public partial class ErrorSetupPin : global::Microsoft.Maui.Controls.ContentView
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ErrorSetupPin : ContentView
     {
         
         /// <summary>

@@ -1,11 +1,8 @@
-#pragma warning disable CS0105 // The using directive appeared previously in this namespace
 using DralaNor.Models;
 using DralaNor.Utils;
 using DralaNor.ViewModels;
 using DralaNor.Translations;
-#pragma warning restore CS0105 // The using directive appeared previously in this namespace
 
-#pragma warning disable CS0105 // The using directive appeared previously in this namespace
 using DralaNor.Classes.UI.Converters;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
@@ -13,7 +10,6 @@ using Microsoft.Maui.Controls.Xaml;
 using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Devices;
-#pragma warning restore CS0105 // The using directive appeared previously in this namespace
 
 namespace DralaNor.Views.MySpace
 {
@@ -33,11 +29,11 @@ namespace DralaNor.Views.MySpace
             // Only the first AdditionalInfo entry is decoded, so the card serves a single
             // document. First() throws on an empty list, and FromBase64String throws on malformed
             // text; as an async void handler, either exception escapes to the UI thread.
-            var response = new StreamContent(new MemoryStream(Convert.FromBase64String(appointment.AdditionalInfo.First().B64Value)));
+            var content = new StreamContent(new MemoryStream(Convert.FromBase64String(appointment.AdditionalInfo.First().B64Value)));
 
             using (var memoryStream = new System.IO.MemoryStream())
             {
-                await response.CopyToAsync(memoryStream);
+                await content.CopyToAsync(memoryStream);
 
                 // Slashes in the description become underscores so it stays one file name, not a
                 // path.

@@ -80,8 +80,8 @@ public partial class InfoEspaiELNELORPage : ELNELORContentPage
             else
             {
 				UserDialogs.Instance.ShowLoading(Translations.Translations.GettingDiagnosticTest);
-				var report = (DralaNor.Models.DiagnosticTest)obj;
-				DependencyService.Get<PatientsRestAPIClientService>().OpenDiagnosticTest(App.deviceId, report.UUID);
+				var diagnosticTest = (DralaNor.Models.DiagnosticTest)obj;
+				DependencyService.Get<PatientsRestAPIClientService>().OpenDiagnosticTest(App.deviceId, diagnosticTest.UUID);
 			}
         });
     }

@@ -7,9 +7,9 @@ public partial class NoAppointmentsView : ContentView
     /// <summary>
     /// Button handlers forward to the page this view was created with.
     /// </summary>
-    public NoAppointmentsView(AppointmentsPage _del)
+    public NoAppointmentsView(AppointmentsPage _delegatePage)
 	{
-        DelegatePage = _del;
+        DelegatePage = _delegatePage;
 		InitializeComponent ();
 	}
     private void scheduleAppointment(object sender, EventArgs e)

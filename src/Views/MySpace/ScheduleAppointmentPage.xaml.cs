@@ -125,9 +125,9 @@ public partial class ScheduleAppointmentPage : ELNELORContentPage
         if (DeviceInfo.Platform == DevicePlatform.Android)
             return;
 
-        var _picker = (sender as BorderlessPicker);
+        var picker = sender as BorderlessPicker;
 
-        var selected = _picker.SelectedItem;
+        var selected = picker.SelectedItem;
 
         // A picker closed without a choice yields null and leaves the view model unchanged.
         if (selected == null)

@@ -23,9 +23,9 @@ public partial class SelectAppointmentTypeView : ContentView
         MessagingCenter.Send(this, "ClosePopUpAppointmentType");
         // The archived list is switched on before the push, so the page is shown already in that
         // mode.
-        var appointmentsPageTest = new AppointmentsPage(null);
-        appointmentsPageTest.showArchivedAppointments();
-        await Application.Current.MainPage.Navigation.PushAsync(appointmentsPageTest);
+        var appointmentsPage = new AppointmentsPage(null);
+        appointmentsPage.showArchivedAppointments();
+        await Application.Current.MainPage.Navigation.PushAsync(appointmentsPage);
     }
 
     /* Popup closing action */

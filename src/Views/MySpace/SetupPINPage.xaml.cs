@@ -41,10 +41,10 @@ public partial class SetupPINPage : ELNELORContentPage
                 UserDialogs.Instance.ShowLoading("Registrant");
                 // Short pause so the loading dialog can appear before validation runs.
                 await Task.Delay(300);
-                bool pin = await setupPINViewModel.ValidateAndSavePIN();
+                bool pinSaved = await setupPINViewModel.ValidateAndSavePIN();
 
                 UserDialogs.Instance.HideLoading();
-                if (pin)
+                if (pinSaved)
                 { 
                     await Navigation.PushAsync(new SuccessSetupPINPage(ContentPageDelegate));
                 }

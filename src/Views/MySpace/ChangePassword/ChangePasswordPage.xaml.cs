@@ -58,7 +58,7 @@ public partial class ChangePasswordPage : ELNELORContentPage
         // Initial state is Close
         menuToggled = false;
 
-        ((sideMenu.Children.First() as SideMenu)!).ParentPage = this;
+        (sideMenu.Children.First() as SideMenu).ParentPage = this;
     }
 
     public override async void AnimateSideMenu(object sender, EventArgs e)

@@ -56,7 +56,7 @@ public partial class PatientsManagmentPage : ELNELORContentPage
         // Initial state is Close
         menuToggled = false;
 
-        ((sideMenu.Children.First() as SideMenu)!).ParentPage = this;
+        (sideMenu.Children.First() as SideMenu).ParentPage = this;
 
 
      }

@@ -31,7 +31,7 @@ public partial class ShareClinicalDataPage : ELNELORContentPage
         DeviceWidth = DeviceDisplay.MainDisplayInfo.Width;
         // Slides the menu out to the right by the full display width so it starts hidden; the
         // animation is not awaited, so construction continues while it runs.
-        sideMenu.TranslateTo(DeviceWidth, 0, 500, null);
+        sideMenu.TranslateTo(DeviceWidth, 0, 500);
         menuToggled = false;
         (sideMenu.Children.First() as SideMenu).ParentPage = this;
     }
@@ -56,12 +56,12 @@ public partial class ShareClinicalDataPage : ELNELORContentPage
         // old state and replays the same direction.
         if (!menuToggled)
         {
-            await sideMenu.TranslateTo(0, 0, 500, null); //TranslationX es 0, TranslationY es 0, milisegundos
+            await sideMenu.TranslateTo(0, 0, 500); //TranslationX es 0, TranslationY es 0, milisegundos
             menuToggled = !menuToggled;
         }
         else
         {
-            await sideMenu.TranslateTo(X, 0, 500, null); //TranslationX es X, TranslationY es 0, milisegundos
+            await sideMenu.TranslateTo(X, 0, 500); //TranslationX es X, TranslationY es 0, milisegundos
             menuToggled = !menuToggled;
         }
     }

@@ -34,7 +34,7 @@ public partial class UnsubscribePage : ELNELORContentPage
         DeviceWidth = DeviceDisplay.MainDisplayInfo.Width;
         // Starts the menu shifted one full display width to the right, so it begins off screen and
         // closed, matching menuToggled = false.
-        Microsoft.Maui.Controls.ViewExtensions.TranslateTo(sideMenu, DeviceWidth, 0, 500);
+        sideMenu.TranslateTo(DeviceWidth, 0, 500);
         this.menuToggled = false;
         (sideMenu.Children.First() as Classes.UI.SideMenu).ParentPage = this;
     }
@@ -49,12 +49,12 @@ public partial class UnsubscribePage : ELNELORContentPage
 
         if (this.menuToggled)
         {
-            await Microsoft.Maui.Controls.ViewExtensions.TranslateTo(sideMenu, width, 0, 500);
+            await sideMenu.TranslateTo(width, 0, 500);
             this.menuToggled = !this.menuToggled;
         }
         else
         {
-            await Microsoft.Maui.Controls.ViewExtensions.TranslateTo(sideMenu, 0, 0, 500);
+            await sideMenu.TranslateTo(0, 0, 500);
             this.menuToggled = !this.menuToggled;
         }
     }
