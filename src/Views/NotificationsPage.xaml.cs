@@ -99,7 +99,9 @@ namespace DralaNor.Views
             }
             else
             {
-                Navigation.PushAsync(new MySpace.AppointmentsPage(AppointmentId));
+                var appointmentsPage = new MySpace.AppointmentsPage(AppointmentId);
+                appointmentsPage.showUpcomingAppointments();
+                Navigation.PushAsync(appointmentsPage);
             }
         }
         private void OnUnlockCallbackEventHandler(object sender, OnUnlockCallbackEventArgs args)

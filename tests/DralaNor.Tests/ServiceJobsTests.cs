@@ -46,8 +46,10 @@ namespace DralaNor.Tests
             Assert.Contains("[2] item \"Nou horari\"", screen);
             Assert.Contains("[4] item \"Anna Puig Soler | Cita programada\"", screen);
 
-            // An appointment's notification opens the appointments.
-            Assert.Contains("=== AppointmentsPage", app.Run("tap 4"));
+            // An appointment's notification opens the upcoming appointments, listed.
+            screen = app.Run("tap 4");
+            Assert.Contains("=== AppointmentsPage \"Les teves cites\"", screen);
+            Assert.Contains("item \"Cardiologia |", screen);
             Assert.DoesNotContain(app.Data.User("anna.puig@example.com").Notifications, n => n.IsUnread);
 
             app.Run("back", "back", "sleep", "pushtap id=N10 type=APPOINTMENT_NEW id_patient=P1 id_appointment=A3 title=Cita message=\"Teniu una nova cita.\"");
