@@ -146,16 +146,7 @@ namespace DralaNor.Services
 
             // The uuid is inserted here without URL encoding, unlike OpenDiagnosticTest, so it
             // must already be path-safe.
-            HttpResponseMessage responseMessage;
-            try
-            {
-                responseMessage = await httpClient.GetAsync($"{APIUrl()}/patient/{HttpUtility.UrlEncode(deviceId)}/report/{uuid}");
-            }
-            catch (Exception)
-            {
-                // No network or a time-out is told as any other failed request.
-                responseMessage = new HttpResponseMessage(HttpStatusCode.ServiceUnavailable);
-            }
+            HttpResponseMessage responseMessage = await GetDocument(httpClient, $"{APIUrl()}/patient/{HttpUtility.UrlEncode(deviceId)}/report/{uuid}");
             if (responseMessage.StatusCode == HttpStatusCode.OK)
             {
                 using var fileStream = await responseMessage.Content.ReadAsStreamAsync();
@@ -188,6 +179,21 @@ namespace DralaNor.Services
             }
         }
 
+        /// <summary>
+        /// Sends the GET; no network or a time-out is told as any other failed request.
+        /// </summary>
+        private static async Task<HttpResponseMessage> GetDocument(HttpClient httpClient, string url)
+        {
+            try
+            {
+                return await httpClient.GetAsync(url);
+            }
+            catch (Exception)
+            {
+                return new HttpResponseMessage(HttpStatusCode.ServiceUnavailable);
+            }
+        }
+
         public async Task<DiagnosticTestsResponse> GetDiagnosticTests()
         {
 
@@ -217,16 +223,7 @@ namespace DralaNor.Services
                 httpClient.SetBearerToken(secureStorage.GetValue("jwt"));
             }
 
-            HttpResponseMessage responseMessage;
-            try
-            {
-                responseMessage = await httpClient.GetAsync($"{APIUrl()}/patient/{HttpUtility.UrlEncode(deviceId)}/diagnosisTest/{HttpUtility.UrlEncode(uuid)}");
-            }
-            catch (Exception)
-            {
-                // No network or a time-out is told as any other failed request.
-                responseMessage = new HttpResponseMessage(HttpStatusCode.ServiceUnavailable);
-            }
+            HttpResponseMessage responseMessage = await GetDocument(httpClient, $"{APIUrl()}/patient/{HttpUtility.UrlEncode(deviceId)}/diagnosisTest/{HttpUtility.UrlEncode(uuid)}");
             if (responseMessage.StatusCode == HttpStatusCode.OK)
             {
                 using var fileStream = await responseMessage.Content.ReadAsStreamAsync();

@@ -57,20 +57,7 @@ namespace DralaNor.ViewModels.MySpace
                         // the comparison is case-sensitive.
                         if (user.user.Login.Trim() != Email.Trim())
                         {
-                            ErrorTitlePopUp = Translations.Translations.NotYourLogin;
-                            ErrorMsgPopUp = Translations.Translations.YourLoginDoesntCorrespondWithWrittenOne;
-                            ShowErrorPopUp = true;
-                            // These properties have plain setters, so the view only sees the new
-                            // values through these explicit notifications.
-                            OnPropertyChanged("ErrorTitlePopUp");
-                            OnPropertyChanged("ErrorMsgPopUp");
-                            OnPropertyChanged("ShowErrorPopUp");
-
-                            // Closes the confirmation popup before hiding the loader, leaving the
-                            // error popup visible on this page.
-                            await Application.Current.MainPage.Navigation.PopModalAsync();
-                            Acr.UserDialogs.UserDialogs.Instance.HideLoading();
-
+                            await showErrorPopUp(Translations.Translations.NotYourLogin, Translations.Translations.YourLoginDoesntCorrespondWithWrittenOne);
                             return;
                         }
                     }
@@ -83,14 +70,7 @@ namespace DralaNor.ViewModels.MySpace
                     DefaultResponse response = await unsubscribeUser();
                     if (response?.Valid != true)
                     {
-                        ErrorTitlePopUp = Translations.Translations.Error;
-                        ErrorMsgPopUp = Translations.Translations.CannotDoOperationTryAgainLater;
-                        ShowErrorPopUp = true;
-                        OnPropertyChanged("ErrorTitlePopUp");
-                        OnPropertyChanged("ErrorMsgPopUp");
-                        OnPropertyChanged("ShowErrorPopUp");
-                        await Application.Current.MainPage.Navigation.PopModalAsync();
-                        Acr.UserDialogs.UserDialogs.Instance.HideLoading();
+                        await showErrorPopUp(Translations.Translations.Error, Translations.Translations.CannotDoOperationTryAgainLater);
                         return;
                     }
                     HTTPClientService httpRestAPIClientService = DependencyService.Get<UserRestAPIClientService>();
@@ -118,7 +98,27 @@ namespace DralaNor.ViewModels.MySpace
         }
 
         /// <summary>
-        /// Hides the login-mismatch error popup and notifies the view.
+        /// Shows the error popup with this title and message on this page.
+        /// </summary>
+        private async Task showErrorPopUp(string title, string message)
+        {
+            ErrorTitlePopUp = title;
+            ErrorMsgPopUp = message;
+            ShowErrorPopUp = true;
+            // These properties have plain setters, so the view only sees the new
+            // values through these explicit notifications.
+            OnPropertyChanged("ErrorTitlePopUp");
+            OnPropertyChanged("ErrorMsgPopUp");
+            OnPropertyChanged("ShowErrorPopUp");
+
+            // Closes the confirmation popup before hiding the loader, leaving the
+            // error popup visible on this page.
+            await Application.Current.MainPage.Navigation.PopModalAsync();
+            Acr.UserDialogs.UserDialogs.Instance.HideLoading();
+        }
+
+        /// <summary>
+        /// Hides the error popup and notifies the view.
         /// </summary>
         public void closePopUpView()
         {

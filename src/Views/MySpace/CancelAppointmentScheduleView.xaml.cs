@@ -42,7 +42,7 @@ public partial class CancelAppointmentScheduleView : ContentView
             if (response?.Valid == true)
                 await vm.showPopUpCancelSuccessful();
             else
-                await Application.Current.MainPage.Navigation.PushModalAsync(new Utils.PopUpPage(true, Translations.Translations.Error, Translations.Translations.CannotDoOperationTryAgainLater, null));
+                await Application.Current.MainPage.Navigation.PushModalAsync(new Utils.PopUpPage(true, Translations.Translations.Error, Translations.Translations.CannotDoOperationTryAgainLater));
         }
     }
 
